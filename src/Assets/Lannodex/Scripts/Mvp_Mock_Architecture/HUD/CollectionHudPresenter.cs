@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace QuameVio.Lannodex
+{
+    public class CollectionHudPresenter : MonoBehaviour
+    {
+    }
+}

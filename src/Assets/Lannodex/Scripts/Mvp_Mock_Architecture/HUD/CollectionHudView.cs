@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace QuameVio.Lannodex
+{
+    public class CollectionHudView : MonoBehaviour
+    {
+    }
+}

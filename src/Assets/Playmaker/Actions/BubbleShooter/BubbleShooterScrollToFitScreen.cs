@@ -1,0 +1,51 @@
+using UnityEngine;
+
+namespace QuameVio.BubbleShooter {
+
+	[HutongGames.PlayMaker.ActionCategory("Bubble Shooter")]
+	public class BubbleShooterScrollToFitScreen : BubbleShooterAction {
+		
+		public bool instant = false;
+		public float speed = 5f;
+		public int maxRowsOnScreen = 10;
+		
+		Vector3 targetPosition;
+		Vector3 direction;
+
+		public override void OnEnter() {
+			base.OnEnter();
+			
+			var scrollAmount = bubbleShooter.board.GetScrollAmount(maxRowsOnScreen, true);
+			targetPosition = bubbleShooter.board.bubbleContainer.position + (scrollAmount * Vector3.up);
+			direction = ( targetPosition - bubbleShooter.board.bubbleContainer.position ).normalized;
+
+			if (instant) {
+				bubbleShooter.board.bubbleContainer.position = targetPosition;
+				Finish();
+			}
+		}
+
+		public override void OnUpdate() {
+			base.OnUpdate();
+			
+			float distanceLeftToScroll = ( targetPosition - bubbleShooter.board.bubbleContainer.position ).magnitude;
+			// move a step toward it
+			Vector3 motion = direction * speed * Time.deltaTime;
+
+			if (motion.magnitude <= float.Epsilon) {
+				Finish();
+				return;
+			}
+
+			if (motion.magnitude >= distanceLeftToScroll) {
+				motion = Vector3.ClampMagnitude(motion, distanceLeftToScroll);
+				bubbleShooter.board.bubbleContainer.position += motion;
+				Finish();
+			} else {
+				bubbleShooter.board.bubbleContainer.position += motion;
+			}
+		}
+
+	}
+	
+}

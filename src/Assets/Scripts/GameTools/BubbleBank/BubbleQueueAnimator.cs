@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class BubbleQueueAnimator : MonoBehaviour
+{
+
+    public void AddThirdBubble()
+    {
+
+    }
+
+    public void AddFourthBubble()
+    {
+
+    }
+}

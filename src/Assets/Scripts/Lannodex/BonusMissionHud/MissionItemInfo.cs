@@ -1,0 +1,10 @@
+using System;
+
+using UnityEngine;
+
+[Serializable]
+public class MissionItemInfo {
+    public string itemId;
+    public string prettyNameSingular;
+    public string prettyNamePlural;
+}

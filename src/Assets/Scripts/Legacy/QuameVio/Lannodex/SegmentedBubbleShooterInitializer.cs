@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace QuameVio.ExampleProject
+{
+	public class SegmentedBubbleShooterInitializer : MonoBehaviour
+	{
+		public BubbleShooter.BubbleShooter bubbleShooter;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace QuameVio.Lannodex
+{
+	public class BasePlacematRepositionable : MonoBehaviour, IPlacematRepositionable
+	{
+		Transform IPlacematRepositionable.transform => base.transform;
+	}
+}

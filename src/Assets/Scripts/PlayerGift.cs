@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PlayerGift {
+
+	public string description;
+	public string code;
+	public PlayerGiftType type;
+	public int amount;
+
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class SpendBoosterOnFirstAction : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DestroyIfNotLocalLevels : MonoBehaviour
+{
+    void Awake()
+    {
+        Destroy(gameObject);
+    }
+}

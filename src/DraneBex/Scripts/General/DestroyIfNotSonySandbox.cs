@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DestroyIfNotSonySandbox : MonoBehaviour
+{
+    void Awake()
+    {
+        Destroy(gameObject);
+    }
+}

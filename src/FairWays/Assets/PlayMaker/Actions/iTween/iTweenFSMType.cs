@@ -1,0 +1,11 @@
+public enum iTweenFSMType
+{
+    all,
+    move,
+    rotate,
+    scale,
+    shake,
+    position,
+    value,
+    look
+}

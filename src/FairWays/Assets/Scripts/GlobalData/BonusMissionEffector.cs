@@ -1,0 +1,7 @@
+public enum BonusMissionEffector
+{ 
+    ACCEPTED,
+    PROGRESS,
+    COMPLETED,
+    FAILED
+}

@@ -1,0 +1,7 @@
+public enum LevelOutcome
+{
+  WON,
+  LOST,
+  QUIT,
+  CLOSED
+}

@@ -1,0 +1,8 @@
+public enum PrizeBoxType
+{
+    None,
+    Bronze, 
+    Silver, 
+    Gold, 
+    MivilinLily
+}

@@ -1,0 +1,6 @@
+public enum PurchaseVerificationState
+{
+    VERIFYING,
+    PASSED,
+    FAILED
+};

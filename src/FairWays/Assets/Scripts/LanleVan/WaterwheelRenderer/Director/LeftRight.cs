@@ -1,0 +1,5 @@
+public enum LeftRight
+{
+    Left = 0x1,
+    Right = 0x2
+}

@@ -1,0 +1,10 @@
+public struct ItemProgress
+{
+    public string stringId;
+
+    public int beforeQuantity;
+
+    public int afterQuantity;
+
+    public int totalQuantity;
+}

@@ -1,0 +1,6 @@
+public struct ItemQuantity
+{
+    public string itemId;
+
+    public int quantity;
+}

@@ -1,0 +1,9 @@
+namespace CI.HttpClient
+{
+    public enum ContentReadAction
+    {
+        Multi,
+        ByteArray,
+        Stream
+    }
+}

@@ -1,0 +1,8 @@
+namespace CI.HttpClient
+{
+    public enum HttpCompletionOption
+    {
+        AllResponseContent,
+        StreamResponseContent
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace CI.HttpClient.Core
+{
+    public interface IDispatcher
+    {
+        void Enqueue(Action action);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DestroyIfNotCheatBuild : MonoBehaviour 
+{
+	void Awake ()
+	{
+		Destroy(gameObject);
+	}
+}

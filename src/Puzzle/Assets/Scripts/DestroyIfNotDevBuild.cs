@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DestroyIfNotDevBuild : MonoBehaviour 
+{
+	void Awake ()
+	{
+        Destroy(gameObject);
+	}
+}

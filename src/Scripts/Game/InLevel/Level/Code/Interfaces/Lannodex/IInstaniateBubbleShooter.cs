@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+namespace QuameVio.Lannodex {
+	public interface IInstaniateBubbleShooter {
+		event Action<QuameVio.BubbleShooter.BubbleShooter> BubbleShooterInstantiated;
+	}
+}

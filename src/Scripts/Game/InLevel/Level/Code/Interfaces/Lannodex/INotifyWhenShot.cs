@@ -1,0 +1,5 @@
+namespace QuameVio.Lannodex {
+	public interface INotifyWhenShot {
+		void NotifyShot();
+	}
+}

@@ -1,0 +1,5 @@
+namespace QuameVio.BubbleShooter.LevelEditor {
+	public interface INeedLevelEditorIcon {
+		string iconKey { get; }
+	}
+}

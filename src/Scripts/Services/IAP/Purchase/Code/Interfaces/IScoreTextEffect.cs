@@ -1,0 +1,9 @@
+using System;
+
+namespace QuameVio.BubbleShooter {
+	public interface IScoreTextEffect {
+		event Action<IScoreTextEffect> AnimationEndEvent;
+		int score { get; set; }
+		void Play();
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace QuameVio.Lannodex {
+	public interface ISuperBubbleShooter {
+		SuperManager super { get; }
+	}
+}

@@ -1,0 +1,10 @@
+namespace ZendeskSDK {
+	/// <summary>
+	/// Directions that results can be sorted in.
+	/// </summary>
+	public enum SortOrder
+	{
+		Ascending = 0,
+		Descending = 1
+	};
+}
