@@ -84,11 +84,37 @@ namespace UnityEngine
 			return type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
 		}
 
+		[ThreadStatic] static GameObject prefabRoot;
+
+		/// <summary>A reference inside the prefab being read: "#" is its root, "#A/B" the child at that path.</summary>
+		internal static Object FindInPrefab(string path, Type type)
+		{
+			var t = path == "" ? prefabRoot?.transform : prefabRoot?.transform.Find(path);
+			if (t == null) { Debug.LogError("Resources: no object '#" + path + "' in prefab " + prefabRoot?.name); return null; }
+			if (type == typeof(GameObject)) return t.gameObject;
+			return t.gameObject.GetComponent(type);
+		}
+
 		static GameObject BuildPrefab(JObject data, string name, Type type)
+		{
+			var fields = new List<(Component, JObject)>();
+			var go = BuildObject(data, name, type, fields);
+			var outer = prefabRoot;
+			prefabRoot = go;
+			try { foreach (var (c, f) in fields) Serializer.Populate(c, f); }
+			finally { prefabRoot = outer; }
+			foreach (var c in go.GetComponentsInChildren<Component>(true)) Serializer.FillPlaceholders(c);
+			return go;
+		}
+
+		static GameObject BuildObject(JObject data, string name, Type type, List<(Component, JObject)> fields)
 		{
 			var go = new GameObject((string)data["name"] ?? name);
 			if (data["layer"] != null) go.layer = (int)data["layer"];
+			if (data["tag"] != null) go.tag = (string)data["tag"];
 			if (data["active"] != null) go.activeFlag = (bool)data["active"];
+			if (data["position"] is JArray p) go.transform.localPosition = new Vector3((float)p[0], (float)p[1], p.Count > 2 ? (float)p[2] : 0f);
+			if (data["scale"] is JArray s) go.transform.localScale = new Vector3((float)s[0], (float)s[1], s.Count > 2 ? (float)s[2] : 1f);
 			if (data["components"] is JArray comps)
 			{
 				foreach (JObject c in comps)
@@ -96,17 +122,16 @@ namespace UnityEngine
 					var ct = FindType((string)c["type"]);
 					if (ct == null) { Debug.LogError("Resources: unknown component type " + c["type"] + " in " + name); continue; }
 					var comp = go.AddComponent(ct);
-					if (c["fields"] is JObject fields) Serializer.Populate(comp, fields);
+					if (c["fields"] is JObject f) fields.Add((comp, f));
 				}
 			}
 			else if (type != typeof(GameObject))
 			{
-				Serializer.Populate(go.AddComponent(type), data);
+				fields.Add((go.AddComponent(type), data));
 			}
 			if (data["children"] is JArray children)
 				foreach (JObject child in children)
-					BuildPrefab(child, "child", typeof(GameObject)).transform.SetParent(go.transform, false);
-			foreach (var c in go.components) Serializer.FillPlaceholders(c);
+					BuildObject(child, "child", typeof(GameObject), fields).transform.SetParent(go.transform, false);
 			return go;
 		}
 

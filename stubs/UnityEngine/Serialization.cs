@@ -146,36 +146,55 @@ namespace UnityEngine
 
 		/// <summary>
 		/// Gives each serialized field that the scene or prefab would have set, and that is still empty, a blank
-		/// placeholder: a GameObject, a component on a new asset object, an asset; empty lists and arrays; new
-		/// serializable objects. Only the game's own scripts are filled.
+		/// placeholder, as a scene built in the editor would hold one: a GameObject, Transform or engine component
+		/// becomes an active child object named after the field; a game script becomes an inactive child carrying
+		/// that script (its own fields filled the same way, to a small depth); an asset is blank; lists and arrays
+		/// are empty; serializable objects are new. In a ScriptableObject, objects are blank assets. Only the
+		/// game's own scripts are filled.
 		/// </summary>
 		public static void FillPlaceholders(object target) => Fill(target, 0);
 
 		static void Fill(object target, int depth)
 		{
 			if (target == null || target.GetType().Assembly == engine) return;
+			var owner = (target as Component)?.gameObject;
 			foreach (var f in SerializedFields(target.GetType()))
 			{
 				var v = f.GetValue(target);
 				if (v is Object uo && uo) continue;
-				if (v != null && !(v is Object)) { if (v is string || f.FieldType.IsValueType || depth > 2) continue; }
-				var made = Placeholder(f.FieldType, f.Name, depth);
-				if (made != null || v == null) f.SetValue(target, made ?? v);
+				if (v != null && !(v is Object))
+				{
+					// A value the code or the data already gave stays; a serializable object gets its own empty fields filled.
+					if (depth <= 2 && !(v is string) && !(v is IEnumerable) && !f.FieldType.IsValueType) Fill(v, depth + 1);
+					continue;
+				}
+				var made = Placeholder(f.FieldType, f.Name, owner, depth);
+				if (made != null) f.SetValue(target, made);
 			}
 		}
 
-		static object Placeholder(Type t, string name, int depth)
+		static GameObject Child(GameObject owner, string name, bool active)
+		{
+			var go = owner != null ? new GameObject(name, owner.isAsset) : UnityPlayer.CreateAsset(() => new GameObject(name));
+			go.activeFlag = active;
+			if (owner != null) go.transform.SetParent(owner.transform, false);
+			return go;
+		}
+
+		static object Placeholder(Type t, string name, GameObject owner, int depth)
 		{
 			if (t == typeof(string)) return "";
 			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
-			if (t == typeof(GameObject)) return UnityPlayer.CreateAsset(() => new GameObject(name));
-			if (typeof(Transform).IsAssignableFrom(t)) return UnityPlayer.CreateAsset(() => new GameObject(name)).transform;
+			if (t == typeof(GameObject)) return Child(owner, name, true);
+			if (typeof(Transform).IsAssignableFrom(t)) return Child(owner, name, true).transform;
 			if (t.IsAbstract || t.IsInterface || t.ContainsGenericParameters) return null;
 			if (typeof(Component).IsAssignableFrom(t))
 			{
 				if (depth >= 2) return null;
-				var c = UnityPlayer.CreateAsset(() => new GameObject(name).AddComponent(t));
+				bool engineComponent = t.Assembly == engine;
+				var go = Child(owner, name, engineComponent);
+				var c = go.AddComponent(t);
 				Fill(c, depth + 1);
 				return c;
 			}
@@ -243,7 +262,11 @@ namespace UnityEngine
 			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 			{
 				if (reader.TokenType == JsonToken.Null) return null;
-				if (reader.TokenType == JsonToken.String) return Resources.Load((string)reader.Value, objectType);
+				if (reader.TokenType == JsonToken.String)
+				{
+					var path = (string)reader.Value;
+					return path.StartsWith("#") ? Resources.FindInPrefab(path.Substring(1), objectType) : Resources.Load(path, objectType);
+				}
 				var obj = JObject.Load(reader);
 				if (typeof(ScriptableObject).IsAssignableFrom(objectType))
 				{

@@ -257,6 +257,7 @@ namespace UnityEngine
 				bool more;
 				try { more = top.MoveNext(); }
 				catch (Exception e) { LogException(e); Finish(c); return; }
+				if (c.done) return;
 				if (!more) { c.stack.Pop(); continue; }
 				var y = top.Current;
 				switch (y)

@@ -251,7 +251,7 @@ namespace QuameVio.BubbleShooter
                 movingSteelHere = cachedMovingSteelBubbles[key];
             }
 
-            return bubbleHere != null  && bubbleHere.bubbleType == BubbleType.Normal &&  !bubbleHere.isDropped && !bubbleHere.isPopped && !bubbleHere.isScheduledToPop && movingSteelHere == null;
+            return bubbleHere != null  && bubbleHere.bubbleType == QuameVio.Lannodex.BubbleType.NormalColored &&  !bubbleHere.isDropped && !bubbleHere.isPopped && !bubbleHere.isScheduledToPop && movingSteelHere == null;
         }
 
         static bool HasMovingSteelAtThisGridWithDirection(int col, int row, Direction direction)

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using QuameVio;
 using QuameVio.BubbleShooter;
-using DDNA;
 
 namespace QuameVio.Lannodex {
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using QuameVio;
 using QuameVio.BubbleShooter;
-using DDNA;
 
 namespace QuameVio.Lannodex
 {

@@ -48,9 +48,9 @@ namespace QuameVio.Lannodex {
             Dictionary<string, int> collectItemMap = new Dictionary<string, int>();
             for (int i = 0; i < this.bubbles.Count; ++i) {
                 string stringId = null;
-                if (this.bubbles[i].bubbleType == (int)BubbleType.Item) {
+                if (this.bubbles[i].bubbleType == BubbleType.ItemBubble) {
                     stringId = ItemBubble.GetItemId(bubbles[i].bubbleData);
-                } else if (this.bubbles[i].bubbleType == (int)BubbleType.Npc) {
+                } else if (this.bubbles[i].bubbleType == BubbleType.NpcBubble) {
                     stringId = NpcBubble.GetNpcId(this.bubbles[i].bubbleData);
                 }
                 if (string.IsNullOrEmpty(stringId)) {

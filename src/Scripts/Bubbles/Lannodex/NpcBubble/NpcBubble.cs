@@ -72,7 +72,7 @@ namespace QuameVio.Lannodex {
 		/// <value>The bubble color mask.</value>
 		public override BubbleColorMask bubbleColorMask {
 			get {
-				return BubbleColorMask.None;
+				return BubbleColorMask.none;
 			} set {
 				Debug.LogError("Food Bubble is ignoring bubbleColorMask " + value);
 			}

@@ -1,6 +1,8 @@
 using System;
 
 public class GridPosition : IEquatable<GridPosition> {
+	public const int numHexNeighbors = 6;
+
 	public int col, row;
 
 	public GridPosition() {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using QuameVio;
-using DDNA;
 
 namespace QuameVio.Lannodex {
 [System.Serializable]

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using QuameVio.Frameworks.MVC;
-using DDNA;
 
 namespace QuameVio.Lannodex {
 [System.Serializable]
