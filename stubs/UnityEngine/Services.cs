@@ -102,7 +102,6 @@ namespace UnityEngine
 		/// <summary>The addresses the game asked the system to open (a browser, the mail app, a store page).</summary>
 		public static readonly List<string> openedUrls = new List<string>();
 		public static bool quitRequested { get; private set; }
-		public static event Action<string, string, LogType> logMessageReceived;
 		public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("OpenURL: " + url); }
 		public static void Quit() { quitRequested = true; UnityPlayer.SendApplicationMessage("OnApplicationQuit", null); }
 	}

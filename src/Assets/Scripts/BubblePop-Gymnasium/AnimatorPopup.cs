@@ -10,6 +10,7 @@ namespace QuameVio.BubbleShooter
 	/// tweens) may end a transition; when nothing ends it, the popup ends it itself after the transition time, or
 	/// popups queued behind it would never open.
 	/// </summary>
+	[RequireComponent(typeof(Animator))]
 	public class AnimatorPopup : MonoBehaviour, IPopup
 	{
 		public event Action<IPopup> IntroStartEvent;
