@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.IO;
 using System.Collections.Generic;
-using QuameVio.BubbleShooter.BigBoard;
 using QuameVio.ServerService;
 
 public static class BackgroundTextureDatabase

@@ -6,7 +6,6 @@ using QuameVio.BubbleShooter;
 using QuameVio.ExampleProject;
 using Newtonsoft.Json;
 using System;
-using QuameVio.BubbleShooter.BigBoard;
 
 namespace QuameVio.Lannodex
 {

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's WWW: real HTTP (and file://) on a background task; a coroutine that yields it waits
-// until it is done. The addresses the game names are pointed at this machine by the settings it reads.
+// Stand-in for UnityEngine's WWW (real HTTP, and file://, on a background task; a coroutine that yields it waits until it is
+// done) and for the UnityEngine.Networking and UnityEngine.Sprites namespaces that the game imports.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -63,6 +63,14 @@ namespace UnityEngine
 namespace UnityEngine.Networking
 {
 	// The game imports this namespace (BaseFacebookService) without using a type of it.
+	internal static class NamespaceHolder
+	{
+	}
+}
+
+namespace UnityEngine.Sprites
+{
+	// The game imports this namespace (PlacematNpc) without using a type of it.
 	internal static class NamespaceHolder
 	{
 	}

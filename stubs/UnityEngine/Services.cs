@@ -298,8 +298,11 @@ namespace UnityEngine
 		public static int systemMemorySize => 4096;
 	}
 
+	public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
+
 	public static class Handheld
 	{
+		public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { }
 		public static void StartActivityIndicator() { }
 		public static void StopActivityIndicator() { }
 		public static void Vibrate() { }

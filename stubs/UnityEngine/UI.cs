@@ -284,6 +284,8 @@ namespace UnityEngine.UI
 	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
+		public enum MovementType { Unrestricted, Elastic, Clamped }
+		public MovementType movementType = MovementType.Elastic;
 		public RectTransform content, viewport;
 		public bool horizontal = true, vertical = true, inertia = true;
 		public float decelerationRate = 0.135f, scrollSensitivity = 1f;

@@ -93,7 +93,7 @@ public class UserLevelStats : MonoBehaviour
         Sony.Analytics.DDNA_Custom_Event("levelComplete", parameters);
 
         // Retry?
-        if (levelOutcome != LevelOutcome.WIN)
+        if (levelOutcome != LevelOutcome.WON)
         {
             retryAmount++;
             PlayerPrefs.SetInt("currentLevelAttempts", retryAmount);

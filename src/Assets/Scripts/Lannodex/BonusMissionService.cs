@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using QuameVio.Frameworks.SaveData;
-using QuameVio.PluginExtensions;
 using UnityEngine;
 
 namespace QuameVio.Lannodex {

@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using Achievements;
 
 
 namespace QuameVio.Lannodex

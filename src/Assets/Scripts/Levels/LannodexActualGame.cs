@@ -4,15 +4,10 @@ using System.Collections.Generic;
 using Facebook.Unity;
 using QuameVio.Frameworks;
 using QuameVio.Frameworks.Localization;
-using Popups;
-using Stores;
-using Stores.PurchasingEntities;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
-using QuameVio.UI;
 using QuameVio.BubbleShooter;
-using QuameVio.Boosters.Rewarding;
 using QuameVio.ExampleProject;
 
 namespace QuameVio.Lannodex
@@ -308,7 +303,7 @@ namespace QuameVio.Lannodex
 			}
 			else{
 				FbService.instance.LoginSuccessEvent += HandleFacebookLoginSuccessEvent;
-				FbService.instance.Login();
+				FbService.instance.Login(new string[] { "public_profile", "email", "user_friends" });
 			}
 		}
 

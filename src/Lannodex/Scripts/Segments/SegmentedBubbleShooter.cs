@@ -88,7 +88,7 @@ namespace QuameVio.BubbleShooter {
 			var superLevelData = levelData as LannodexLevelData;
 			var superBoard = board as MivilinBoard;
 
-			LoadSuperStuff(superLevelData, superBoard);
+			super.LoadSuperStuff(superLevelData, superBoard);
 			LoadCollectionStuff(superLevelData);
 
 		}

@@ -1,4 +1,3 @@
-using LannodexSagaUtil.Constants;
 using QuameVio.BubbleShooter;
 using UnityEngine;
 using UnityEngine.UI;

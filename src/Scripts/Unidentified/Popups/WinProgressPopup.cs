@@ -5,11 +5,9 @@ using System.Collections;
 using System.Collections.Generic;
 using QuameVio.BubbleShooter;
 using QuameVio.Frameworks.Localization;
-using QuameVio.Gameplay;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
 using QuameVio;
-using QuameVio.Stores;
 using Debug = UnityEngine.Debug;
 using QuameVio.Lannodex;
 

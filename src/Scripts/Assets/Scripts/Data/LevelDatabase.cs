@@ -136,7 +136,7 @@ namespace QuameVio.Lannodex {
             var fileName = "level_" + levelNumber + ".txt";
             if (downloadManager.HasFileInfo(fileName)) {
                 var fileInfo = downloadManager.GetFileInfo(fileName);
-                if (fileInfo.FileState == FileStateEnum.DOWNLOAD_COMPLETED || fileInfo.FileState == FileStateEnum.UNVERIFIED_LOCAL) {
+                if (fileInfo.FileState == FileStateEnum.READY || fileInfo.FileState == FileStateEnum.UNVERIFIED_LOCAL) {
                     if (File.Exists(fileInfo.LocalPath) == false) {
                         LogIt.Error("LevelDatabase", "File should be ready but it does not exist");
                         lData = null;

@@ -1,6 +1,5 @@
 using System;
 using QuameVio.BubbleShooter;
-using QuameVio.BubbleShooter.Utility;
 using QuameVio.Frameworks.Localization;
 using UnityEngine;
 using UnityEngine.UI;

@@ -104,7 +104,7 @@ namespace QuameVio.ExampleProject
 			CloseLosePopup();
 			GoToWorldMap();
 
-			UserLevelStats.FinishTracking(didJustQuit ? LevelOutcome.failQuit : LevelOutcome.fail);
+			UserLevelStats.FinishTracking(didJustQuit ? LevelOutcome.QUIT : LevelOutcome.LOST);
 
 		}
 
@@ -115,7 +115,7 @@ namespace QuameVio.ExampleProject
 			if (heartService.heartsRemaining > 0)
 			{
 				Replay();
-				UserLevelStats.FinishTracking(didJustQuit ? LevelOutcome.failQuit : LevelOutcome.fail, true);
+				UserLevelStats.FinishTracking(didJustQuit ? LevelOutcome.QUIT : LevelOutcome.LOST, true);
 			}
 			else
 			{

@@ -20,6 +20,16 @@ namespace QuameVio.ExampleProject
 			game.Init(levelIndex, lData, saveService, m_monoHeartService, popupService, hud);
 		}
 
+		protected override ILevelData GetLevelData()
+		{
+			if (GetLevelConfiguration<bool>(isTestingKey))
+			{
+				return LocalLevelLoader.LoadFromResources<QuameVio.Lannodex.LannodexLevelData>(GetLevelConfiguration<string>(levelFileNameKey), "LevelData/");
+			}
+			// Levels are 1-based but the configuration index is zero based
+			return QuameVio.Lannodex.LevelDatabase.GetLevelData(GetLevelConfiguration<int>(levelIndexKey) + 1);
+		}
+
 		protected override void InitalizeTestGame(ILevelData lData)
 		{
 			TestGame game = Instantiate(testPrefab);

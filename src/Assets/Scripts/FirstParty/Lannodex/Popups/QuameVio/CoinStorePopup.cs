@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using QuameVio.BubbleShooter;
-using QuameVio.BubbleShooter.Utility;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;

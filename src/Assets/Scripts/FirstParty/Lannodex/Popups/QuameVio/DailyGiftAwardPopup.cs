@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QuameVio.BubbleShooter;
-using QuameVio.BubbleShooter.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 using QuameVio.Frameworks.Localization;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using QuameVio.Frameworks.MVC;
 
 namespace QuameVio.Lannodex {
 [System.Serializable]
