@@ -33,6 +33,8 @@ namespace Lannodex.Host
 					break;
 				case "click": Click(string.Join(" ", parts.Skip(1))); break;
 				case "screen": ScreenReport.Print(output); break;
+				case "pause": UnityPlayer.SendApplicationMessage("OnApplicationPause", true); UnityPlayer.Frame(); break;
+				case "resume": UnityPlayer.SendApplicationMessage("OnApplicationPause", false); UnityPlayer.Frame(); break;
 				case "quit": return false;
 				default: output.WriteLine("unknown command: " + parts[0]); break;
 			}
@@ -48,11 +50,15 @@ namespace Lannodex.Host
 			UnityPlayer.Frame();
 		}
 
-		/// <summary>Clicks the active object of that name, the last one opened first (a popup over the screen).</summary>
+		/// <summary>
+		/// Clicks the active object of that name (or path end, "Popup/Button"), on an open popup first, the last opened
+		/// first, as a touch on the screen would reach the object in front.
+		/// </summary>
 		public bool Click(string name)
 		{
-			var targets = UnityPlayer.Objects().Where(g => g.activeInHierarchy && g.name == name).Reverse().ToArray();
-			var target = targets.FirstOrDefault(g => g.GetComponent<IPointerClickHandler>() != null || g.GetComponent<IPointerDownHandler>() != null) ?? targets.FirstOrDefault();
+			var targets = UnityPlayer.Objects().Where(g => g.activeInHierarchy && ScreenReport.Matches(g, name) && ScreenReport.IsShown(g)).Reverse().ToArray();
+			var target = targets.OrderByDescending(g => ScreenReport.OpenPopupOf(g) != null)
+				.FirstOrDefault(g => g.GetComponent<IPointerClickHandler>() != null || g.GetComponent<IPointerDownHandler>() != null) ?? targets.FirstOrDefault();
 			if (target == null)
 			{
 				output.WriteLine("click: no active object named '" + name + "'");

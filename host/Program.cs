@@ -13,11 +13,12 @@ namespace Lannodex.Host
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--script" && i + 1 < args.Length) script = args[++i];
+				else if (args[i].StartsWith("--") && i + 1 < args.Length) LevelConfiguration.Set(args[i].Substring(2), args[++i]);
 				else if (scene == null) scene = args[i];
 			}
 			if (scene == null)
 			{
-				Console.Error.WriteLine("usage: dotnet run --project host -- <Scene> [--script FILE]");
+				Console.Error.WriteLine("usage: dotnet run --project host -- <Scene> [--script FILE] [--level N] [--testing FILE] [--endless N] [--boosters A,B]");
 				Console.Error.WriteLine("scenes: " + string.Join(", ", Scenes.Names));
 				return 2;
 			}

@@ -1,7 +1,10 @@
-// The scenes the start knows, each built the way its Unity scene held it: the GameObjects and components of
-// src/, with the references and values the jobs need set by hand; the rest comes from the placeholders.
+// The scenes the start knows. Each is a description in host/Scenes/<Scene>.json of what its Unity scene held: the
+// GameObjects with the components of src/ (or a prefab of src/Resources), and only the references and values the
+// jobs need; the rest comes from the placeholders.
 using System;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -9,25 +12,20 @@ namespace Lannodex.Host
 {
 	public static class Scenes
 	{
-		public static readonly string[] Names = { "EmptyScene" };
+		static readonly string folder = Path.Combine(AppContext.BaseDirectory, "Scenes");
+
+		public static string[] Names => Directory.GetFiles(folder, "*.json").Select(Path.GetFileNameWithoutExtension).OrderBy(n => n).ToArray();
 
 		/// <summary>Registers the scenes and starts the player on the first one.</summary>
 		public static void Start(string scene)
 		{
-			SceneManager.Register("EmptyScene", EmptyScene);
+			foreach (var name in Names)
+			{
+				string file = Path.Combine(folder, name + ".json");
+				SceneManager.Register(name, () => Resources.BuildScene(JObject.Parse(File.ReadAllText(file))));
+			}
 			UnityPlayer.Start(scene, typeof(LogIt).Assembly);
 			UnityPlayer.Frame();
 		}
-
-		/// <summary>The camera that every scene has.</summary>
-		static Camera MainCamera()
-		{
-			var go = new GameObject("Main Camera") { tag = "MainCamera" };
-			go.transform.position = new Vector3(0, 0, -10);
-			return go.AddComponent<Camera>();
-		}
-
-		/// <summary>The scene loaded between two scenes: a camera and nothing else.</summary>
-		static void EmptyScene() => MainCamera();
 	}
 }

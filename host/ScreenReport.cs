@@ -1,6 +1,9 @@
-// The renderer's stand-in: prints what the screen shows as text (the scene, then the texts of active objects).
+// The renderer's stand-in: prints what the screen shows as text: the scene, the open popups with their texts and
+// buttons, the board (each cell: bubble colour and type), the queue, and the other texts on screen (the HUD).
 using System.IO;
 using System.Linq;
+using System.Text;
+using QuameVio.BubbleShooter;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -12,13 +15,82 @@ namespace Lannodex.Host
 		public static void Print(TextWriter output)
 		{
 			output.WriteLine("== screen: scene " + SceneManager.GetActiveScene().name);
-			foreach (var go in UnityPlayer.Objects().Where(g => g.activeInHierarchy))
+			var shown = UnityPlayer.Objects().Where(g => g.activeInHierarchy && IsShown(g)).ToArray();
+			foreach (var popup in shown.Select(g => g.GetComponent<AnimatorPopup>()).Where(p => p != null && p.isOn && IsShownPopup(p)))
 			{
-				string text = go.GetComponent<Text>()?.text ?? go.GetComponent<TextMesh>()?.text;
-				if (!string.IsNullOrEmpty(text)) output.WriteLine("  " + Path(go.transform) + ": " + text.Replace("\n", " / "));
+				output.WriteLine("popup " + popup.name + " (" + popup.GetType().Name + ")");
+				foreach (var g in shown.Where(g => OpenPopupOf(g) == popup))
+					Describe(g, output, "  ", popup.transform);
 			}
+			PrintBoard(output);
+			foreach (var g in shown.Where(g => OpenPopupOf(g) == null))
+				Describe(g, output, "", null);
 		}
 
-		static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+		static void Describe(GameObject g, TextWriter output, string indent, Transform root)
+		{
+			string text = g.GetComponent<Text>()?.text ?? g.GetComponent<TextMesh>()?.text;
+			if (!string.IsNullOrEmpty(text)) output.WriteLine(indent + "text " + Path(g.transform, root) + ": " + text.Replace("\n", " / "));
+			var button = g.GetComponent<Button>();
+			if (button != null && root != null) output.WriteLine(indent + "button " + Path(g.transform, root) + (button.interactable ? "" : " (disabled)"));
+			var toggle = g.GetComponent<Toggle>();
+			if (toggle != null && root != null) output.WriteLine(indent + "toggle " + Path(g.transform, root) + ": " + (toggle.isOn ? "on" : "off"));
+		}
+
+		static void PrintBoard(TextWriter output)
+		{
+			var shooter = Object.FindObjectOfType<BubbleShooter>();
+			if (shooter == null || shooter.board == null) return;
+			var board = shooter.board;
+			output.WriteLine("board (" + board.colCount + " columns; colour letter, [type] when not a plain bubble):");
+			for (int row = 0; row < board.rowCount; row++)
+			{
+				var line = new StringBuilder();
+				bool any = false;
+				for (int col = 0; col < board.colCount; col++)
+				{
+					var cells = board.GetCells(col, row);
+					var bubble = cells != null && cells.Count > 0 ? cells[cells.Count - 1] : null;
+					any |= bubble != null;
+					line.Append(bubble == null ? " ." : " " + Code(bubble));
+				}
+				if (any) output.WriteLine("  row " + row + ":" + line);
+			}
+			var queue = shooter.bubbleQueue;
+			if (queue != null)
+				output.WriteLine("queue: " + string.Join(" ", queue.bubbles.Select(Code)) + " | bubbles left " + queue.bubbleCount);
+		}
+
+		/// <summary>A bubble as the screen shows it: its colour's letter, and its type id when it is not a plain bubble.</summary>
+		public static string Code(IBubble bubble)
+		{
+			var mask = bubble.bubbleColorMask;
+			string colour = mask == 0 ? "-" : mask.HasMultipleColors() ? "*" : mask.ToString().Substring(0, 1);
+			return bubble.bubbleType == 1 ? colour : colour + "[" + bubble.bubbleType + "]";
+		}
+
+		/// <summary>The popup an object belongs to, when that popup is open.</summary>
+		public static AnimatorPopup OpenPopupOf(GameObject g)
+		{
+			var popup = g.GetComponentInParent<AnimatorPopup>();
+			return popup != null && popup.isOn ? popup : null;
+		}
+
+		/// <summary>False for what sits in a popup that is closed (it is not on the screen).</summary>
+		public static bool IsShown(GameObject g)
+		{
+			for (var t = g.transform; t != null; t = t.parent)
+			{
+				var popup = t.GetComponent<AnimatorPopup>();
+				if (popup != null && !popup.isOn) return false;
+			}
+			return true;
+		}
+
+		static bool IsShownPopup(AnimatorPopup popup) => popup.transform.parent == null || IsShown(popup.transform.parent.gameObject);
+
+		public static bool Matches(GameObject g, string name) => name.Contains("/") ? Path(g.transform, null).EndsWith(name) : g.name == name;
+
+		static string Path(Transform t, Transform root) => t.parent == null || t.parent == root ? t.name : Path(t.parent, root) + "/" + t.name;
 	}
 }

@@ -181,7 +181,7 @@ namespace QuameVio.Lannodex
 
             yield return null;
 
-            Destroy(m_mivilinAnim.gameObject);
+            UnityEngine.Object.Destroy(m_mivilinAnim.gameObject);
 
             m_mivilinAnim = null;
 

@@ -24,7 +24,7 @@ namespace QuameVio.Lannodex
             int currentLevel = saveService.playerData.highestLevelCompletedIndex + 1;
             BoosterType unlockType = boosterDatabase.GetBoosterTypeByUnlockLevel(currentLevel);
             string playerPrefsKey;
-            if (unlockType != BoosterType.NONE && (PLAYER_PREF_KEYS.TryGetValue(unlockType, out playerPrefsKey)) && PlayerPrefs.GetInt(playerPrefsKey, 0) == 0)
+            if (unlockType != BoosterType.None && (PLAYER_PREF_KEYS.TryGetValue(unlockType, out playerPrefsKey)) && PlayerPrefs.GetInt(playerPrefsKey, 0) == 0)
             {
                 ShowUnlockPopup(unlockType, playerPrefsKey);
             }

@@ -1,7 +1,7 @@
 // Stand-in for Full Inspector (namespace FullInspector): the behaviour bases BaseBehavior and
 // BaseScriptableObject (plain MonoBehaviour / ScriptableObject: the engine stand-in fills their Unity-serialized
-// fields), the serializer helpers, whose JsonNetSerializer hands on to Newtonsoft.Json with its default rules
-// (public fields and properties, [JsonIgnore] honoured, no type names), and InspectedProperty / InspectedMethod,
+// fields), the serializer helpers, whose JsonNetSerializer hands on to Newtonsoft.Json (public fields and properties,
+// [JsonIgnore] honoured, no type names; a collection read from the data replaces the one the constructor made), and InspectedProperty / InspectedMethod,
 // the member descriptions src/.../FullInspector2/Attributes/IInspectedMemberFilter.cs names. The other
 // FullInspector types the game uses are declared in src/ itself.
 using System;
@@ -40,7 +40,7 @@ namespace FullInspector
 
 		public object Deserialize(Type storageType, string serializedState)
 		{
-			return JsonConvert.DeserializeObject(serializedState, storageType);
+			return JsonConvert.DeserializeObject(serializedState, storageType, new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
 		}
 	}
 

@@ -1,8 +1,10 @@
 // Stand-in for UnityEngine's math types (Vector2/3/4, Quaternion, Color, Color32, Rect, Bounds, Mathf, Random).
 using System;
+using Newtonsoft.Json;
 
 namespace UnityEngine
 {
+	[JsonObject(MemberSerialization.Fields)]
 	public struct Vector2
 	{
 		public float x, y;
@@ -50,6 +52,7 @@ namespace UnityEngine
 		public override string ToString() => $"({x:F1}, {y:F1})";
 	}
 
+	[JsonObject(MemberSerialization.Fields)]
 	public struct Vector3
 	{
 		public float x, y, z;
@@ -99,6 +102,7 @@ namespace UnityEngine
 		public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
 	}
 
+	[JsonObject(MemberSerialization.Fields)]
 	public struct Vector4
 	{
 		public float x, y, z, w;
@@ -108,6 +112,7 @@ namespace UnityEngine
 		public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
 	}
 
+	[JsonObject(MemberSerialization.Fields)]
 	public struct Quaternion
 	{
 		public float x, y, z, w;
@@ -167,6 +172,7 @@ namespace UnityEngine
 		public override int GetHashCode() => HashCode.Combine(x, y, z, w);
 	}
 
+	[JsonObject(MemberSerialization.Fields)]
 	public struct Color
 	{
 		public float r, g, b, a;
@@ -197,6 +203,7 @@ namespace UnityEngine
 		public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
 	}
 
+	[JsonObject(MemberSerialization.Fields)]
 	public struct Color32
 	{
 		public byte r, g, b, a;
@@ -206,6 +213,7 @@ namespace UnityEngine
 			(byte)Mathf.Clamp(Mathf.RoundToInt(c.b * 255), 0, 255), (byte)Mathf.Clamp(Mathf.RoundToInt(c.a * 255), 0, 255));
 	}
 
+	[JsonObject(MemberSerialization.Fields)]
 	public struct Rect
 	{
 		public float x, y, width, height;
@@ -225,6 +233,7 @@ namespace UnityEngine
 		public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
 	}
 
+	[JsonObject(MemberSerialization.Fields)]
 	public struct Bounds
 	{
 		public Vector3 center, extents;

@@ -65,8 +65,12 @@ namespace UnityEngine
 			}
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
+				var data = json != null ? JObject.Parse(File.ReadAllText(json)) : new JObject();
+				// A prefab (components and children) is built once; asking for one of its components gives that component.
+				if (type != typeof(GameObject) && (data["components"] != null || data["children"] != null))
+					return Load<GameObject>(path)?.GetComponent(type);
 				if (type.IsAbstract || type.IsInterface) return null;
-				return FromJson(json != null ? JObject.Parse(File.ReadAllText(json)) : new JObject(), type, name);
+				return FromJson(data, type, name);
 			}
 			if (type == typeof(Sprite))
 				return Sprite.Create(new Texture2D(64, 64) { name = name }, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
@@ -85,12 +89,23 @@ namespace UnityEngine
 		}
 
 		[ThreadStatic] static GameObject prefabRoot;
+		[ThreadStatic] static List<GameObject> sceneRoots;
 
-		/// <summary>A reference inside the prefab being read: "#" is its root, "#A/B" the child at that path.</summary>
+		/// <summary>
+		/// A reference inside the prefab being read ("#" is its root, "#A/B" the child at that path), or inside the
+		/// scene being built ("#A/B" is the child B of the root object A).
+		/// </summary>
 		internal static Object FindInPrefab(string path, Type type)
 		{
-			var t = path == "" ? prefabRoot?.transform : prefabRoot?.transform.Find(path);
-			if (t == null) { Debug.LogError("Resources: no object '#" + path + "' in prefab " + prefabRoot?.name); return null; }
+			Transform t;
+			if (sceneRoots != null)
+			{
+				var parts = path.Split(new[] { '/' }, 2);
+				t = sceneRoots.Find(g => g.name == parts[0])?.transform;
+				if (t != null && parts.Length > 1) t = t.Find(parts[1]);
+			}
+			else t = path == "" ? prefabRoot?.transform : prefabRoot?.transform.Find(path);
+			if (t == null) { Debug.LogError("Resources: no object '#" + path + "' in " + (prefabRoot?.name ?? "the scene")); return null; }
 			if (type == typeof(GameObject)) return t.gameObject;
 			return t.gameObject.GetComponent(type);
 		}
@@ -100,11 +115,41 @@ namespace UnityEngine
 			var fields = new List<(Component, JObject)>();
 			var go = BuildObject(data, name, type, fields);
 			var outer = prefabRoot;
+			var outerScene = sceneRoots;
 			prefabRoot = go;
+			sceneRoots = null;
 			try { foreach (var (c, f) in fields) Serializer.Populate(c, f); }
-			finally { prefabRoot = outer; }
+			finally { prefabRoot = outer; sceneRoots = outerScene; }
 			foreach (var c in go.GetComponentsInChildren<Component>(true)) Serializer.FillPlaceholders(c);
 			return go;
+		}
+
+		/// <summary>
+		/// Builds scene objects from a scene description ({"objects": [ ...objects as in a prefab... ]}): the objects
+		/// are made, their fields set ("#Root/Child" references point at them), placeholders given, then they wake.
+		/// </summary>
+		public static void BuildScene(JObject scene)
+		{
+			UnityPlayer.Load(() =>
+			{
+				var fields = new List<(Component, JObject)>();
+				var roots = new List<GameObject>();
+				foreach (JObject o in (JArray)scene["objects"])
+				{
+					if (o["prefab"] != null)
+					{
+						var prefab = Load<GameObject>((string)o["prefab"]);
+						var copy = Object.Instantiate(prefab);
+						copy.name = (string)o["name"] ?? prefab.name;
+						roots.Add(copy);
+						continue;
+					}
+					roots.Add(BuildObject(o, "object", typeof(GameObject), fields));
+				}
+				sceneRoots = roots;
+				try { foreach (var (c, f) in fields) Serializer.Populate(c, f); }
+				finally { sceneRoots = null; }
+			});
 		}
 
 		static GameObject BuildObject(JObject data, string name, Type type, List<(Component, JObject)> fields)
@@ -156,7 +201,11 @@ namespace UnityEngine
 			return Directory.GetFiles(dir).Select(f => Path.GetFileNameWithoutExtension(f)).Distinct()
 				.Select(f => Load<T>(path + "/" + f)).Where(x => x != null).ToArray();
 		}
-		public static void UnloadAsset(Object asset) { }
+		/// <summary>Forgets the asset, so that the next Load reads its file again.</summary>
+		public static void UnloadAsset(Object asset)
+		{
+			foreach (var key in cache.Where(kv => ReferenceEquals(kv.Value, asset)).Select(kv => kv.Key).ToArray()) cache.Remove(key);
+		}
 		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
 	}
 

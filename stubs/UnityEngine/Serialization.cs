@@ -35,6 +35,8 @@ namespace UnityEngine
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t)) return true;
 			if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
+			// Dictionaries are kept too, as Full Inspector (the game's serializer for its behaviours) keeps them.
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>)) return t.GetGenericArguments().All(Serializable);
 			return t.IsClass && !t.IsAbstract && t.IsSerializable && !t.IsGenericTypeDefinition && !typeof(IDictionary).IsAssignableFrom(t);
 		}
 
@@ -126,6 +128,12 @@ namespace UnityEngine
 				for (int i = 0; i < arr.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), t.GetElementType(), map, depth + 1), i);
 				return copy;
 			}
+			if (value is IDictionary dict && t.IsGenericType)
+			{
+				var copy = (IDictionary)Activator.CreateInstance(t);
+				foreach (DictionaryEntry e in dict) copy[CopyValue(e.Key, null, map, depth + 1)] = CopyValue(e.Value, null, map, depth + 1);
+				return copy;
+			}
 			if (value is IList list && t.IsGenericType)
 			{
 				var copy = (IList)Activator.CreateInstance(t);
@@ -185,7 +193,7 @@ namespace UnityEngine
 		{
 			if (t == typeof(string)) return "";
 			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
-			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+			if (t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(List<>) || t.GetGenericTypeDefinition() == typeof(Dictionary<,>))) return Activator.CreateInstance(t);
 			if (t == typeof(GameObject)) return Child(owner, name, true);
 			if (typeof(Transform).IsAssignableFrom(t)) return Child(owner, name, true).transform;
 			if (t.IsAbstract || t.IsInterface || t.ContainsGenericParameters) return null;

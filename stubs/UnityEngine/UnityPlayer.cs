@@ -122,6 +122,7 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.Advance(FrameStep);
+			WWW.WaitForAnswers();
 			SceneManagement.SceneManager.ProcessPendingLoads();
 			Input.BeginFrame();
 			foreach (var mb in Live())

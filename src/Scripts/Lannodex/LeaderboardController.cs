@@ -97,7 +97,7 @@ namespace QuameVio.Lannodex {
 
             foreach (string id in friends.Keys) {
                 Debug.Log("Attempting to get player data for userId " + id + " with name " + friends[id]);
-                m_dynamoDb.LoadPlayerById(HandlePlayerDataCallback, id);
+                m_dynamoDb.LoadPlayerById(HandlePlayerDataCallback, id, true);
             }
         }
 

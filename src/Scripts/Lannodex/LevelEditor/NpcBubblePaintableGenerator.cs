@@ -34,6 +34,7 @@ namespace QuameVio.Lannodex.LevelEditor {
                 var npcPaintable = Instantiate(m_npcPaintablePrefab, m_paintableGrid.transform);
                 npcPaintable.transform.localScale = Vector3.one;
                 npcPaintable.transform.localPosition = Vector3.zero;
+                npcPaintable.SetNpcId(mivilin.mivilinId);
             }
         }
     }

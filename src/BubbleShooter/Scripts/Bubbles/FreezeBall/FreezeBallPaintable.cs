@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace QuameVio.Lannodex {
     public class FreezeBallPaintable : BubblePaintable {
-        public override void OnClick(LevelEditor levelEditor, GridPosition gridPosition) {
+        public override void OnClick(QuameVio.BubbleShooter.LevelEditor.LevelEditor levelEditor, GridPosition gridPosition) {
             Debug.Log("FreezeBallPaintable.OnClick(" + levelEditor + ", " + gridPosition + ") is running.");
 
             var coveredBubble = levelEditor.board.GetCell(gridPosition, 0);
@@ -27,11 +27,11 @@ namespace QuameVio.Lannodex {
 
         protected override void SetCell(Board board, GridPosition gridPosition, IBubble bubble) {
             Debug.Log("CoverBubblePaintable is going to try to paint on the level editor. Checking for bubble at layer " + bubble.layer);
-            var existingBubble = board.GetCell(gridPosition, bubbleLayer: bubble.layer);
+            var existingBubble = board.GetCell(gridPosition, layer: bubble.layer);
             Debug.Log("CoverBubblePaintable found existing bubble " + existingBubble + " at " + gridPosition);
             if (existingBubble != null) {
                 Debug.Log("Removing existing from layer " + bubble.layer);
-                board.RemoveCell(gridPosition, bubbleLayer: bubble.layer);
+                board.RemoveCell(gridPosition, layer: bubble.layer);
 
                 Debug.Log("Destroying the old bubble art.");
                 Destroy(existingBubble.gameObject);

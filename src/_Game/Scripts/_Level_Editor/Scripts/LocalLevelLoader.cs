@@ -9,6 +9,19 @@ namespace QuameVio.BubbleShooter
     {
         public static void Save<T>(string fileNameWithExt, T levelData, string saveDirectoryPath, bool encrypted = true)
         {
+            if (string.IsNullOrEmpty(fileNameWithExt) || string.IsNullOrEmpty(saveDirectoryPath))
+            {
+                LogIt.Error("LocalLevelLoader", "Save needs a file name and a directory");
+                return;
+            }
+
+            string json = SerializationHelpers.SerializeToContent<T, JsonNetSerializer>(levelData);
+            string content = encrypted ? StringEncryption.Encrypt(json) : json;
+
+            Directory.CreateDirectory(saveDirectoryPath);
+            string fullPathWithFileName = Path.Combine(saveDirectoryPath, fileNameWithExt);
+            File.WriteAllText(fullPathWithFileName, content);
+            LogIt.Log("LocalLevelLoader", string.Format("Saved {0} level data to {1}", encrypted ? "encrypted" : "plain", fullPathWithFileName));
         }
 
         public static T LoadFromResources<T>(string fileNameNoExt, string resourcesLoadPath) where T : class

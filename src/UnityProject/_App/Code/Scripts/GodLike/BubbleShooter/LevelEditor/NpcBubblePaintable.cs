@@ -22,6 +22,12 @@ namespace QuameVio.Lannodex.LevelEditor
         private string npcId { get; set; }
         public override string iconKey { get { return npcId; } }
 
+        public void SetNpcId(string newNpcId)
+        {
+            npcId = newNpcId;
+            OnValidate();
+        }
+
         public override void OnClick(QuameVio.BubbleShooter.LevelEditor.LevelEditor levelEditor, GridPosition gridPosition)
         {
             DeleteNpcBubblesAround(levelEditor, gridPosition);
