@@ -73,6 +73,7 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public Shader shader;
 		public Texture mainTexture;
+		internal Material() { }
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source) { color = source.color; shader = source.shader; mainTexture = source.mainTexture; name = source.name; }
 		public void SetColor(string property, Color value) { if (property == "_Color") color = value; }

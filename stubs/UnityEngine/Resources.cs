@@ -45,14 +45,21 @@ namespace UnityEngine
 		static Object Create(string path, Type type)
 		{
 			string name = Path.GetFileName(path);
-			if (type == typeof(TextAsset) || type == typeof(Object) && FindFile(path, ".txt", ".bytes") != null)
+			if (type == typeof(Object))
+			{
+				// Untyped, a data file is a TextAsset, as in Unity; a prefab description is a GameObject.
+				var file = FindFile(path, ".json", ".txt", ".bytes");
+				bool prefab = file != null && file.EndsWith(".json") && JToken.Parse(File.ReadAllText(file)) is JObject o && (o["components"] != null || o["children"] != null);
+				if (file == null || prefab) return Create(path, typeof(GameObject));
+				type = typeof(TextAsset);
+			}
+			if (type == typeof(TextAsset))
 			{
 				var file = FindFile(path, ".json", ".txt", ".bytes");
 				if (file == null) return null;
 				return new TextAsset(File.ReadAllBytes(file)) { name = name };
 			}
 			var json = FindFile(path, ".json");
-			if (type == typeof(Object)) type = typeof(GameObject);
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
 				if (type.IsAbstract) return null;
@@ -189,6 +196,16 @@ namespace UnityEngine
 			}
 			return AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch { return new Type[0]; } })
 				.FirstOrDefault(t => t.Name == name);
+		}
+
+		/// <summary>The asset of that type stored under the type's own name (one file anywhere in Resources), or null.</summary>
+		internal static Object FindNamedAfter(Type type)
+		{
+			if (!Directory.Exists(root)) return null;
+			var files = Directory.GetFiles(root, type.Name + ".json", SearchOption.AllDirectories);
+			if (files.Length != 1) return null;
+			var path = Path.GetRelativePath(root, files[0]);
+			return Load(path.Substring(0, path.Length - 5).Replace('\\', '/'), type);
 		}
 
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));

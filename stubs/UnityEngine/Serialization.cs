@@ -158,7 +158,8 @@ namespace UnityEngine
 		/// becomes an active child object named after the field; a game script becomes an inactive child carrying
 		/// that script (its own fields filled the same way, to a small depth); an asset is blank; lists and arrays
 		/// are empty; serializable objects are new. In a ScriptableObject, objects are blank assets. Only the
-		/// game's own scripts are filled.
+		/// game's own scripts are filled. A ScriptableObject field gets the game's asset of that type when Resources
+		/// holds exactly one file named after the type (its database), as the scene would have set it.
 		/// </summary>
 		public static void FillPlaceholders(object target) => Fill(target, 0);
 
@@ -173,7 +174,7 @@ namespace UnityEngine
 				if (v != null && !(v is Object))
 				{
 					// A value the code or the data already gave stays; a serializable object gets its own empty fields filled.
-					if (depth <= 2 && !(v is string) && !(v is IEnumerable) && !f.FieldType.IsValueType) Fill(v, depth + 1);
+					if (depth <= 4 && !(v is string) && !(v is IEnumerable) && !f.FieldType.IsValueType) Fill(v, depth + 1);
 					continue;
 				}
 				var made = Placeholder(f.FieldType, f.Name, owner, depth);
@@ -199,7 +200,7 @@ namespace UnityEngine
 			if (t.IsAbstract || t.IsInterface || t.ContainsGenericParameters) return null;
 			if (typeof(Component).IsAssignableFrom(t))
 			{
-				if (depth >= 2) return null;
+				if (depth >= 4) return null;
 				bool engineComponent = t.Assembly == engine;
 				var go = Child(owner, name, engineComponent);
 				var c = go.AddComponent(t);
@@ -208,7 +209,10 @@ namespace UnityEngine
 			}
 			if (typeof(ScriptableObject).IsAssignableFrom(t))
 			{
-				if (depth >= 2) return null;
+				// The game's one asset of that type (a database), when Resources holds one named after the type.
+				var shared = Resources.FindNamedAfter(t);
+				if (shared != null) return shared;
+				if (depth >= 4) return null;
 				var so = (ScriptableObject)Activator.CreateInstance(t, true);
 				so.name = name;
 				Fill(so, depth + 1);
@@ -224,7 +228,7 @@ namespace UnityEngine
 			}
 			if (t.IsClass && t.IsSerializable && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
-				if (depth > 2) return null;
+				if (depth > 4) return null;
 				var o = Activator.CreateInstance(t, true);
 				Fill(o, depth + 1);
 				return o;
