@@ -1,5 +1,6 @@
 // The renderer's stand-in: prints what the screen shows as text: the scene, the open popups with their texts and
 // buttons, the board (each cell: bubble colour and type), the queue, and the other texts on screen (the HUD).
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -43,6 +44,13 @@ namespace Lannodex.Host
 			if (shooter == null || shooter.board == null) return;
 			var board = shooter.board;
 			output.WriteLine("board (" + board.colCount + " columns; colour letter, [type] when not a plain bubble):");
+			if (Camera.main != null)
+			{
+				Vector2 Cell(int c, int r) => Camera.main.WorldToScreenPoint(board.bubbleContainer.TransformPoint(board.GetPositionOnBoard(c, r)));
+				Vector2 origin = Cell(0, 0), right = Cell(1, 0) - origin, down = Cell(0, 2) - origin;
+				output.WriteLine(string.Format(CultureInfo.InvariantCulture, "  cell (0,0) on screen at {0:F1} {1:F1}; a column is {2:F1} px, two rows are {3:F1} px (odd rows are half a column right)",
+					origin.x, origin.y, right.x, down.y));
+			}
 			for (int row = 0; row < board.rowCount; row++)
 			{
 				var line = new StringBuilder();

@@ -1,53 +1,75 @@
-// Runs the program as the start does, for the tests: a fresh data folder, the scene asked for, and the start's
-// commands; what the game logs and what `screen` prints are kept for the assertions.
+// Runs the program as the start does, for the tests: the start's own executable, a fresh data folder, the scene
+// asked for with its options, and the start's commands; what it prints (the game's log and `screen`) is returned.
 using System;
+using System.Diagnostics;
+using System.Globalization;
 using System.IO;
-using Lannodex.Host;
-using UnityEngine;
-using Xunit;
-
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+using System.Linq;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 
 namespace Lannodex.Tests
 {
 	public sealed class Game : IDisposable
 	{
-		readonly StringWriter log = new StringWriter();
-		readonly Commands commands;
-		public readonly string dataFolder = Path.Combine(Path.GetTempPath(), "lannodex-test-" + Guid.NewGuid().ToString("N"));
+		public readonly string data = Path.Combine(Path.GetTempPath(), "lannodex-test-" + Guid.NewGuid().ToString("N"));
+		static readonly string program = Path.Combine(AppContext.BaseDirectory, "Host.dll");
 
-		public Game(string scene)
+		public Game() { Directory.CreateDirectory(data); }
+
+		/// <summary>Starts the scene, runs the commands (one a line) and returns everything the start printed.</summary>
+		public string Run(string scene, string commands, params string[] options)
 		{
-			UnityPlayer.Reset();
-			Directory.CreateDirectory(dataFolder);
-			Environment.SetEnvironmentVariable("LANNODEX_DATA", dataFolder);
-			Debug.output = log;
-			commands = new Commands(log);
-			Scenes.Start(scene);
+			string script = Path.Combine(data, "script.txt");
+			File.WriteAllText(script, commands.Replace(";", "\n") + "\nquit\n");
+			var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+			foreach (var a in new[] { program, scene }.Concat(options).Concat(new[] { "--script", script })) start.ArgumentList.Add(a);
+			start.Environment["LANNODEX_DATA"] = data;
+			using (var p = Process.Start(start))
+			{
+				var err = p.StandardError.ReadToEndAsync();
+				string output = p.StandardOutput.ReadToEnd();
+				if (!p.WaitForExit(120000)) { p.Kill(); throw new TimeoutException(scene); }
+				return output + err.Result;
+			}
 		}
 
-		/// <summary>Runs the start's commands, one a line.</summary>
-		public Game Do(string script)
+		/// <summary>What the last `screen` of a run printed.</summary>
+		public static string LastScreen(string output) => output.Substring(output.LastIndexOf("== screen", StringComparison.Ordinal));
+
+		/// <summary>The screen point (pixels) of a board cell, from the geometry `screen` prints.</summary>
+		public static string Cell(string screen, int col, int row)
 		{
-			foreach (var line in script.Split('\n')) commands.Run(line);
-			return this;
+			var m = Regex.Match(screen, @"cell \(0,0\) on screen at ([-\d.]+) ([-\d.]+); a column is ([-\d.]+) px, two rows are ([-\d.]+) px");
+			float F(int i) => float.Parse(m.Groups[i].Value, CultureInfo.InvariantCulture);
+			float x = F(1) + F(3) * (col + (row % 2) * 0.5f), y = F(2) + F(4) * row / 2f;
+			return x.ToString("F0", CultureInfo.InvariantCulture) + " " + y.ToString("F0", CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>What the screen shows now.</summary>
-		public string Screen()
+		/// <summary>The commands of a shot at a screen point: touch, aim, lift, then time for the bubble to land.</summary>
+		public static string Shot(string point) => "press " + point + ";move " + point + ";release " + point + ";wait 3";
+
+		/// <summary>The row of the board as `screen` shows it ("r r b . ...").</summary>
+		public static string Row(string screen, int row)
 		{
-			var s = new StringWriter();
-			ScreenReport.Print(s);
-			return s.ToString();
+			var m = Regex.Match(screen, @"  row " + row + @":(.*)");
+			return m.Success ? m.Groups[1].Value.Trim() : "";
 		}
 
-		public string Log => log.ToString();
+		/// <summary>The player's save after the run.</summary>
+		public JObject Save() => JObject.Parse(File.ReadAllText(Path.Combine(data, "save_local.json")));
+
+		/// <summary>Changes the player's save before a run.</summary>
+		public void EditSave(Action<JObject> edit)
+		{
+			var save = Save();
+			edit(save);
+			File.WriteAllText(Path.Combine(data, "save_local.json"), save.ToString());
+		}
 
 		public void Dispose()
 		{
-			UnityPlayer.Reset();
-			Debug.output = Console.Out;
-			try { Directory.Delete(dataFolder, true); } catch (IOException) { }
+			try { Directory.Delete(data, true); } catch (IOException) { }
 		}
 	}
 }
