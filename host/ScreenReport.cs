@@ -41,8 +41,8 @@ namespace Lannodex.Host
 		static void PrintBoard(TextWriter output)
 		{
 			var shooter = Object.FindObjectOfType<BubbleShooter>();
-			if (shooter == null || shooter.board == null) return;
-			var board = shooter.board;
+			var board = shooter != null ? shooter.board : Object.FindObjectOfType<Board>();
+			if (board == null) return;
 			output.WriteLine("board (" + board.colCount + " columns; colour letter, [type] when not a plain bubble):");
 			if (Camera.main != null)
 			{
@@ -64,7 +64,7 @@ namespace Lannodex.Host
 				}
 				if (any) output.WriteLine("  row " + row + ":" + line);
 			}
-			var queue = shooter.bubbleQueue;
+			var queue = shooter?.bubbleQueue;
 			if (queue != null)
 				output.WriteLine("queue: " + string.Join(" ", queue.bubbles.Select(Code)) + " | bubbles left " + queue.bubbleCount);
 		}

@@ -56,6 +56,17 @@ namespace Lannodex.Tests
 			return m.Success ? m.Groups[1].Value.Trim() : "";
 		}
 
+		/// <summary>
+		/// Puts a level of the test's own into the program's level folder (Resources/LevelData/Test/NAME), to be played
+		/// with the options "--testing", "Test/NAME" (the test game, as the level editor's Test does).
+		/// </summary>
+		public static void PutTestLevel(string name, string json)
+		{
+			string folder = Path.Combine(AppContext.BaseDirectory, "Resources", "LevelData", "Test");
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, name + ".json"), json);
+		}
+
 		/// <summary>The player's save after the run.</summary>
 		public JObject Save() => JObject.Parse(File.ReadAllText(Path.Combine(data, "save_local.json")));
 
