@@ -24,6 +24,10 @@ namespace Lannodex.Host
 					Describe(g, output, "  ", popup.transform);
 			}
 			PrintBoard(output);
+			var audio = Object.FindObjectOfType<AudioManager>();
+			if (audio != null && audio.GetActiveBackgroundMusic() != null) output.WriteLine("music: " + audio.GetActiveBackgroundMusic().name);
+			var background = Object.FindObjectOfType<QuameVio.Lannodex.LocationBackgroundSetter>()?.GetComponent<SpriteRenderer>();
+			if (background != null && background.sprite != null) output.WriteLine("background: " + background.sprite.name);
 			foreach (var g in shown.Where(g => OpenPopupOf(g) == null))
 				Describe(g, output, "", null);
 		}
@@ -34,6 +38,8 @@ namespace Lannodex.Host
 			if (!string.IsNullOrEmpty(text)) output.WriteLine(indent + "text " + Path(g.transform, root) + ": " + text.Replace("\n", " / "));
 			var button = g.GetComponent<Button>();
 			if (button != null && root != null) output.WriteLine(indent + "button " + Path(g.transform, root) + (button.interactable ? "" : " (disabled)"));
+			var meter = g.GetComponent<UIImagerFillMeter>();
+			if (meter != null) output.WriteLine(indent + "meter " + Path(g.transform, root) + ": " + Mathf.RoundToInt(meter.fillAmount * 100) + "%");
 			var toggle = g.GetComponent<Toggle>();
 			if (toggle != null && root != null) output.WriteLine(indent + "toggle " + Path(g.transform, root) + ": " + (toggle.isOn ? "on" : "off"));
 		}

@@ -81,6 +81,8 @@ namespace UnityEngine
 			}
 			if (type == typeof(Sprite))
 				return Sprite.Create(new Texture2D(64, 64) { name = name }, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
+			if (type == typeof(Texture2D) || type == typeof(Texture))
+				return new Texture2D(64, 64) { name = name };
 			if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) return null;
 			var asset = (Object)Activator.CreateInstance(type);
 			asset.name = name;

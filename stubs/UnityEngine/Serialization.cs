@@ -256,7 +256,7 @@ namespace UnityEngine
 		{
 			protected override List<MemberInfo> GetSerializableMembers(Type objectType)
 			{
-				if (objectType.Assembly == engine && !typeof(Object).IsAssignableFrom(objectType) || objectType.Namespace?.StartsWith("System") == true)
+				if (objectType.Namespace?.StartsWith("System") == true)
 					return base.GetSerializableMembers(objectType);
 				return SerializedFields(objectType).Cast<MemberInfo>().ToList();
 			}

@@ -200,6 +200,9 @@ namespace UnityEngine
 		public static bool GetKeyDown(string k) => GetKeyDown(ParseKey(k));
 		public static bool anyKey => keysHeld.Count > 0 || held.Any(h => h);
 		public static bool anyKeyDown => keysDown.Count > 0 || down.Any(d => d);
+		/// <summary>The characters typed this frame (a key's own character; '\b' backspace, '\n' return).</summary>
+		public static string inputString => typed.ToString();
+		static readonly System.Text.StringBuilder typed = new System.Text.StringBuilder();
 		public static float GetAxis(string axis) => 0f;
 		public static bool GetButtonDown(string button) => false;
 		static KeyCode ParseKey(string k) => Enum.TryParse(k, true, out KeyCode c) ? c : KeyCode.None;
@@ -216,6 +219,7 @@ namespace UnityEngine
 		public static void FeedKey(KeyCode key)
 		{
 			keysHeld.Add(key); keysDown.Add(key); releaseNext.Add(key);
+			if (key == KeyCode.Backspace || key == KeyCode.Return || (int)key >= 32 && (int)key < 127) typed.Append(key == KeyCode.Return ? '\n' : (char)key);
 		}
 
 		internal static void BeginFrame() { }
@@ -223,7 +227,7 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			for (int i = 0; i < 3; i++) down[i] = up[i] = false;
-			keysDown.Clear(); keysUp.Clear();
+			keysDown.Clear(); keysUp.Clear(); typed.Clear();
 			foreach (var k in releaseNext) { keysHeld.Remove(k); keysUp.Add(k); }
 			releaseNext.Clear();
 		}

@@ -65,6 +65,7 @@ namespace UnityEngine.EventSystems
 		/// <summary>A click on an object: pointer down, up and click reach its handlers, as the input module sends them.</summary>
 		public static bool Click(GameObject go)
 		{
+			if (UI.InputField.focused && UI.InputField.focused.gameObject != go) UI.InputField.focused.DeactivateInputField();
 			var data = new PointerEventData(current) { position = Input.mousePosition, pointerPress = go };
 			bool handled = false;
 			foreach (var h in go.GetComponents<IPointerDownHandler>()) { handled = true; UnityPlayer.Guard(() => h.OnPointerDown(data)); }
@@ -227,9 +228,29 @@ namespace UnityEngine.UI
 			set { value = value ?? ""; if (m_Text == value) return; m_Text = value; if (textComponent) textComponent.text = value; onValueChanged.Invoke(value); }
 		}
 		public bool isFocused { get; private set; }
-		public void ActivateInputField() => isFocused = true;
-		public void DeactivateInputField() { isFocused = false; onEndEdit.Invoke(m_Text); }
+		/// <summary>The field that has the keyboard (one at a time); its whole text is selected when it gets it.</summary>
+		internal static InputField focused;
+		bool allSelected;
+		public void ActivateInputField()
+		{
+			if (focused && focused != this) focused.DeactivateInputField();
+			focused = this; isFocused = allSelected = true;
+		}
+		public void DeactivateInputField() { isFocused = false; if (focused == this) focused = null; onEndEdit.Invoke(m_Text); }
 		public virtual void OnPointerClick(PointerEventData eventData) => ActivateInputField();
+		/// <summary>While focused, typed characters replace the selection or go at the end; return or a press elsewhere ends the edit.</summary>
+		void LateUpdate()
+		{
+			if (!isFocused) return;
+			if (Input.GetMouseButtonDown(0)) { DeactivateInputField(); return; }
+			foreach (char c in Input.inputString)
+			{
+				if (c == '\n') { DeactivateInputField(); return; }
+				string kept = allSelected ? "" : m_Text;
+				allSelected = false;
+				text = c == '\b' ? kept.Substring(0, Math.Max(0, kept.Length - 1)) : kept + c;
+			}
+		}
 		/// <summary>What typing a line and pressing return does.</summary>
 		public void Type(string value) { text = value; DeactivateInputField(); }
 	}
@@ -260,7 +281,26 @@ namespace UnityEngine.UI
 		public void AddOptions(List<OptionData> o) { options.AddRange(o); RefreshShownValue(); }
 		public void AddOptions(List<string> o) { options.AddRange(o.Select(s => new OptionData(s))); RefreshShownValue(); }
 		public void AddOptions(List<Sprite> o) { options.AddRange(o.Select(s => new OptionData(s))); RefreshShownValue(); }
-		public virtual void OnPointerClick(PointerEventData eventData) { }
+		GameObject list;
+		/// <summary>Opens the list of options: one toggle a option, named "Item i: text" as Unity names them; a click on one picks it.</summary>
+		public void Show()
+		{
+			if (list) return;
+			list = new GameObject("Dropdown List");
+			list.transform.SetParent(transform, false);
+			for (int i = 0; i < options.Count; i++)
+			{
+				var item = new GameObject("Item " + i + ": " + options[i].text);
+				item.transform.SetParent(list.transform, false);
+				var label = new GameObject("Item Label");
+				label.transform.SetParent(item.transform, false);
+				label.AddComponent<Text>().text = options[i].text;
+				int index = i;
+				item.AddComponent<Toggle>().onValueChanged.AddListener(on => { value = index; Hide(); });
+			}
+		}
+		public void Hide() { if (list) Destroy(list); list = null; }
+		public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) Show(); }
 	}
 
 	public class Slider : Selectable
