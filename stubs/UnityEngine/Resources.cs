@@ -145,15 +145,7 @@ namespace UnityEngine
 				var roots = new List<GameObject>();
 				foreach (JObject o in (JArray)scene["objects"])
 				{
-					if (o["prefab"] != null)
-					{
-						var prefab = Load<GameObject>((string)o["prefab"]);
-						var copy = Object.Instantiate(prefab);
-						copy.name = (string)o["name"] ?? prefab.name;
-						roots.Add(copy);
-						continue;
-					}
-					roots.Add(BuildObject(o, "object", typeof(GameObject), fields));
+					roots.Add(o["prefab"] != null ? PrefabInstance(o) : BuildObject(o, "object", typeof(GameObject), fields));
 				}
 				sceneRoots = roots;
 				try { foreach (var (c, f) in fields) Serializer.Populate(c, f); }
@@ -185,8 +177,17 @@ namespace UnityEngine
 			}
 			if (data["children"] is JArray children)
 				foreach (JObject child in children)
-					BuildObject(child, "child", typeof(GameObject), fields).transform.SetParent(go.transform, false);
+					(child["prefab"] != null ? PrefabInstance(child) : BuildObject(child, "child", typeof(GameObject), fields)).transform.SetParent(go.transform, false);
 			return go;
+		}
+
+		/// <summary>An instance of a prefab placed in a scene ({"name", "prefab": "Resources/path"}), at the root or as a child.</summary>
+		static GameObject PrefabInstance(JObject o)
+		{
+			var prefab = Load<GameObject>((string)o["prefab"]);
+			var copy = Object.Instantiate(prefab);
+			copy.name = (string)o["name"] ?? prefab.name;
+			return copy;
 		}
 
 		public static Type FindType(string name)

@@ -84,6 +84,11 @@ namespace UnityEngine
 		public void SetParent(Transform newParent, bool worldPositionStays)
 		{
 			if (newParent == parentTransform) return;
+			if (newParent != null && newParent.IsChildOf(this))
+			{
+				Debug.LogError("Cannot set the parent of " + name + " to itself or one of its children.");
+				return;
+			}
 			var pos = position; var rot = rotation; var scale = lossyScale;
 			parentTransform?.children.Remove(this);
 			parentTransform = newParent;

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Lannodex.Tests
@@ -5,6 +6,10 @@ namespace Lannodex.Tests
 	public class GameplayTests
 	{
 		const string Play = "wait 1;click playButton;wait 4;screen";
+		// Level 4: four bubbles (blue, green, red, green) under "y y r r b b . r r g g" with a teal hanging below the blues.
+		static string Miss => Game.Shot("100 900");
+
+		static string Run(Game game, int level, string commands) => game.Run("LannodexGameplay", Play + ";" + commands, "--level", level.ToString());
 
 		[Fact]
 		public void LevelStartsFromTheLevelInfoPopup()
@@ -18,20 +23,88 @@ namespace Lannodex.Tests
 				string screen = Game.LastScreen(output);
 				Assert.DoesNotContain("LevelInfoPopup", screen);
 				Assert.Equal("r r r b b b g g g y y", Game.Row(screen, 0));
-				Assert.Contains("bubbles left 30", screen);
+				Assert.Contains("text m_itemObjectiveHud/m_firstObjective/m_objectiveText: 0 / 3", screen);
+				Assert.Contains("queue: b b | bubbles left 30", screen);
 			}
 		}
 
 		[Fact]
-		public void MatchingBubblesPopAndTheQueueMovesOn()
+		public void ShotBouncesOffTheWallAndSnapsNextToABubble()
 		{
 			using (var game = new Game())
 			{
-				string screen = Game.LastScreen(game.Run("LannodexGameplay", Play, "--level", "1"));
-				Assert.StartsWith("queue: b", screen.Substring(screen.IndexOf("queue:")));
-				string after = Game.LastScreen(game.Run("LannodexGameplay", Play + ";" + Game.Shot(Game.Cell(screen, 4, 1)) + ";screen", "--level", "1"));
-				Assert.Equal("r r r . . . g g g y y", Game.Row(after, 0));
-				Assert.Contains("bubbles left 29", after);
+				// Aimed far left and low: the bubble bounces off the left wall and lands on the right half of the board.
+				string screen = Game.LastScreen(Run(game, 4, Game.Shot("20 300") + ";screen"));
+				Assert.Equal("y y r r b b . r r g g", Game.Row(screen, 0));
+				string[] row1 = Game.Row(screen, 1).Split(' ');
+				Assert.Equal("b", row1.Skip(6).Single(c => c != "."));
+				Assert.Contains("bubbles left 3", screen);
+			}
+		}
+
+		[Fact]
+		public void MatchPopsThreeDropsWhatHangsAndFillsTheSuperMeter()
+		{
+			using (var game = new Game())
+			{
+				string screen = Game.LastScreen(Run(game, 4, Game.Shot("425 1168") + ";screen"));
+				Assert.Equal("y y r r . . . r r g g", Game.Row(screen, 0));
+				Assert.Equal("", Game.Row(screen, 1));
+				Assert.Contains("meter SuperMeter/Meter: 100%", screen);
+				Assert.Contains("queue: g r", screen);
+			}
+		}
+
+		[Fact]
+		public void FullSuperMeterPutsTheSuperBubbleInTheQueueAndItBlasts()
+		{
+			using (var game = new Game())
+			{
+				string output = Run(game, 4, Game.Shot("425 1168") + ";click SuperButton;wait 1;screen;" + Game.Shot("100 1168") + ";screen");
+				string[] screens = output.Split("== screen");
+				Assert.Contains("queue: -[42] g r | bubbles left 4", screens[screens.Length - 2]);
+				// The bomb lands by the yellows and clears two rings around it.
+				Assert.Equal(". . . . . . . r r g g", Game.Row(Game.LastScreen(output), 0));
+			}
+		}
+
+		[Fact]
+		public void WinningShowsTheWinPopupAndSavesProgress()
+		{
+			using (var game = new Game())
+			{
+				string screen = Game.LastScreen(Run(game, 1, Game.Shot("425 940") + ";wait 12;screen"));
+				Assert.Contains("m_objectiveText: 3 / 3", screen);
+				Assert.Contains("popup WinProgressPopup", screen);
+				Assert.Contains("text levelNumber: Level 1", screen);
+				var save = game.Save();
+				Assert.Equal(0, (int)save["highestLevelCompletedIndex"]);
+				Assert.Equal(1, (int)save["lastLevelCompleted"]);
+			}
+		}
+
+		[Fact]
+		public void OutOfBubblesOffersASecondChanceThenLosingCostsAHeart()
+		{
+			using (var game = new Game())
+			{
+				string output = Run(game, 4, Miss + ";" + Miss + ";" + Miss + ";" + Miss + ";wait 6;screen;click closeButton;wait 1;screen;click closeButton;wait 2");
+				string[] screens = output.Split("== screen");
+				Assert.Contains("popup SecondChancePopup", screens[screens.Length - 2]);
+				Assert.Contains("text m_buySecondLifeCoinsText: 50", screens[screens.Length - 2]);
+				Assert.Contains("popup LosePopup", screens[screens.Length - 1]);
+				Assert.Equal(4, (int)game.Save()["hearts"]);
+			}
+		}
+
+		[Fact]
+		public void LevelHasItsMusicAndLocationBackground()
+		{
+			using (var game = new Game())
+			{
+				string screen = Game.LastScreen(Run(game, 4, "screen"));
+				Assert.Contains("music: LevelMusic", screen);
+				Assert.Contains("background: ForbiddenFlowerPatch", screen);
 			}
 		}
 	}

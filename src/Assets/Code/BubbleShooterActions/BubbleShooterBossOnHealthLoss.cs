@@ -69,7 +69,7 @@ namespace QuameVio.Lannodex
             // Animate the bubbles into position.
             yield return StartCoroutine(Animate(m_bubblesToAnimate));
 
-            if (m_bubblesToAnimate.Count == 0)
+            if (m_bubblesAnimating <= 0)
             {
                 Finish();
             }
