@@ -161,6 +161,7 @@ namespace UnityEngine
 			if (data["active"] != null) go.activeFlag = (bool)data["active"];
 			if (data["position"] is JArray p) go.transform.localPosition = new Vector3((float)p[0], (float)p[1], p.Count > 2 ? (float)p[2] : 0f);
 			if (data["scale"] is JArray s) go.transform.localScale = new Vector3((float)s[0], (float)s[1], s.Count > 2 ? (float)s[2] : 1f);
+			if (data["size"] is JArray size) ((RectTransform)go.transform).sizeDelta = new Vector2((float)size[0], (float)size[1]);
 			if (data["components"] is JArray comps)
 			{
 				foreach (JObject c in comps)

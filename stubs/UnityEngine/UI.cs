@@ -282,7 +282,7 @@ namespace UnityEngine.UI
 		public void AddOptions(List<string> o) { options.AddRange(o.Select(s => new OptionData(s))); RefreshShownValue(); }
 		public void AddOptions(List<Sprite> o) { options.AddRange(o.Select(s => new OptionData(s))); RefreshShownValue(); }
 		GameObject list;
-		/// <summary>Opens the list of options: one toggle a option, named "Item i: text" as Unity names them; a click on one picks it.</summary>
+		/// <summary>Opens the list of options: a toggle for each, named "Item i: text" as Unity names them; a click on one picks it.</summary>
 		public void Show()
 		{
 			if (list) return;
@@ -332,8 +332,34 @@ namespace UnityEngine.UI
 		public Vector2 velocity;
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 		public Vector2 normalizedPosition;
-		public float horizontalNormalizedPosition { get => normalizedPosition.x; set { normalizedPosition.x = value; onValueChanged.Invoke(normalizedPosition); } }
-		public float verticalNormalizedPosition { get => normalizedPosition.y; set { normalizedPosition.y = value; onValueChanged.Invoke(normalizedPosition); } }
+		public float horizontalNormalizedPosition { get => GetNormalized(0); set => SetNormalized(0, value); }
+		public float verticalNormalizedPosition { get => GetNormalized(1); set => SetNormalized(1, value); }
+
+		// As Unity's: with a content larger than the viewport (its parent), the position is where the content's hidden
+		// part is scrolled to (0 its left/bottom edge, 1 its right/top edge), and setting it moves the content.
+		bool Hidden(int axis, out float hidden, out float viewMin, out float contentMin)
+		{
+			var view = viewport ? viewport : (RectTransform)transform;
+			hidden = viewMin = contentMin = 0f;
+			if (!content || content.parent != view) return false;
+			float scale = content.localScale[axis];
+			contentMin = content.localPosition[axis] + content.rect.min[axis] * scale;
+			viewMin = view.rect.min[axis];
+			hidden = content.rect.size[axis] * scale - view.rect.size[axis];
+			return hidden > 0f;
+		}
+		float GetNormalized(int axis) => Hidden(axis, out var hidden, out var viewMin, out var contentMin) ? (viewMin - contentMin) / hidden : normalizedPosition[axis];
+		void SetNormalized(int axis, float value)
+		{
+			if (Hidden(axis, out var hidden, out var viewMin, out var contentMin))
+			{
+				var p = content.localPosition;
+				p[axis] += viewMin - value * hidden - contentMin;
+				content.localPosition = p;
+			}
+			normalizedPosition[axis] = value;
+			onValueChanged.Invoke(normalizedPosition);
+		}
 		public void StopMovement() => velocity = Vector2.zero;
 		public virtual void OnBeginDrag(PointerEventData eventData) { }
 		public virtual void OnDrag(PointerEventData eventData) { }

@@ -107,5 +107,72 @@ namespace Lannodex.Tests
 				Assert.Contains("background: ForbiddenFlowerPatch", screen);
 			}
 		}
+
+		[Fact]
+		public void QuittingFromThePauseMenuAfterAShotWarnsThenCostsAHeart()
+		{
+			using (var game = new Game())
+			{
+				string output = Run(game, 4, Miss + ";key Escape;wait 1;screen;click quitButton;wait 1;screen;click confirmButton;wait 2");
+				string[] screens = output.Split("== screen");
+				Assert.Contains("popup PausePopup", screens[screens.Length - 2]);
+				Assert.Contains("toggle bgmToggle: on", screens[screens.Length - 2]);
+				Assert.Contains("popup LoseHeartWarningPopup", screens[screens.Length - 1]);
+				Assert.Equal(4, (int)game.Save()["hearts"]);
+			}
+		}
+
+		[Fact]
+		public void PausingTheAppMidLevelTakesAHeartAndResumingGivesItBack()
+		{
+			using (var paused = new Game())
+			using (var resumed = new Game())
+			{
+				Run(paused, 4, Miss + ";pause");
+				Run(resumed, 4, Miss + ";pause;resume");
+				Assert.Equal(4, (int)paused.Save()["hearts"]);
+				Assert.Equal(5, (int)resumed.Save()["hearts"]);
+			}
+		}
+
+		/// <summary>A player past level 5 (every booster unlocked) with these coins and boosters.</summary>
+		static Game Player(int coins, string boosters)
+		{
+			var game = new Game();
+			game.Run("LannodexGameplay", "wait 1", "--level", "4");
+			game.EditSave(save =>
+			{
+				save["highestLevelCompletedIndex"] = 5;
+				save["coins"] = coins;
+				save["boosterInventory"]["items"] = Newtonsoft.Json.Linq.JObject.Parse(boosters);
+			});
+			return game;
+		}
+
+		[Fact]
+		public void PreLevelBoosterBoughtWithCoinsIsUsedWhenTheLevelStarts()
+		{
+			using (var game = Player(100, "{}"))
+			{
+				string output = game.Run("LannodexGameplay", "wait 1;click m_superFillButton/m_button;wait 1;screen;click confirmButton;wait 1;click closeButton;wait 1;click m_superFillButton/m_button;" + Play, "--level", "4");
+				string[] screens = output.Split("== screen");
+				Assert.Contains("text m_boosterCoinCostText: 70", screens[screens.Length - 2]);
+				Assert.Contains("meter SuperMeter/Meter: 100%", screens[screens.Length - 1]);
+				var save = game.Save();
+				Assert.Equal(30, (int)save["coins"]);
+				Assert.Null(save["boosterInventory"]["items"]["SuperFill"]);
+			}
+		}
+
+		[Fact]
+		public void InGameRainbowBoosterComesFromTheInventory()
+		{
+			using (var game = Player(0, "{\"RainbowBubble\": 1}"))
+			{
+				string screen = Game.LastScreen(Run(game, 4, "click m_rainbowBubbleButton/m_button;wait 1;screen"));
+				Assert.Contains("queue: -[6] g", screen);
+				Assert.DoesNotContain("m_rainbowBubbleButton/m_quantityText", screen);
+			}
+		}
 	}
 }

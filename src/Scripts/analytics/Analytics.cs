@@ -62,6 +62,9 @@ namespace Sony
                                         SystemInfo.deviceUniqueIdentifier);
                 }
 
+                // The publisher layer's start-up called Init; nothing in the game does, so the scene's Analytics starts itself.
+                void Awake() { Init(); }
+
                 void Start()
                 {
                     DDNA_Custom_Event("userStats");

@@ -409,6 +409,7 @@ namespace QuameVio.Lannodex
 				gameplayHud   = InitializeHUD();
 			}
 			Bind();
+			BeginEverything();
 			ActivatePreLevelBoosters();
 			StartGame();
 		}

@@ -46,8 +46,8 @@ namespace QuameVio.Lannodex.LevelEditor
             }
 
             NpcBubble newBubble = GetBubble(levelEditor) as NpcBubble;
-            newBubble.isCenter = true;
             newBubble.npcId = npcId;
+            newBubble.isCenter = true;
             Debug.Log("Setting " + newBubble.GetType() + " at position " + gridPosition);
             SetCell(levelEditor.board, gridPosition, newBubble);
 
