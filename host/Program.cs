@@ -27,6 +27,8 @@ namespace Lannodex.Host
 				Console.Error.WriteLine("unknown scene '" + scene + "'; scenes: " + string.Join(", ", Scenes.Names));
 				return 2;
 			}
+			// The cloud save's stand-in server (LannodexDynamoDB's address points at it), keeping its records in the data folder.
+			Lannodex.Servers.CloudSaveServer.Start(Path.Combine(UnityEngine.Application.persistentDataPath, "cloudsave"));
 			Scenes.Start(scene);
 			using (TextReader input = script != null ? new StreamReader(script) : Console.In)
 			{

@@ -28,6 +28,8 @@ namespace Lannodex.Host
 			if (audio != null && audio.GetActiveBackgroundMusic() != null) output.WriteLine("music: " + audio.GetActiveBackgroundMusic().name);
 			var background = Object.FindObjectOfType<QuameVio.Lannodex.LocationBackgroundSetter>()?.GetComponent<SpriteRenderer>();
 			if (background != null && background.sprite != null) output.WriteLine("background: " + background.sprite.name);
+			var boss = Object.FindObjectOfType<BossAnimationController>()?.GetComponentInChildren<Animator>(true);
+			if (boss != null) output.WriteLine("boss animations: " + string.Join(" ", boss.triggers));
 			foreach (var g in shown.Where(g => OpenPopupOf(g) == null))
 				Describe(g, output, "", null);
 		}

@@ -76,7 +76,110 @@ namespace UnityEngine.EventSystems
 	}
 
 	public abstract class BaseInputModule : UIBehaviour { }
-	public class StandaloneInputModule : BaseInputModule { }
+	/// <summary>
+	/// As Unity's, for the touch screen over the UI of a Canvas: a press on a Graphic (the one drawn in front) reaches
+	/// the pointer-down handler of that object or its nearest parent with one; moving past the drag threshold begins
+	/// and goes on with a drag on the nearest drag handler; the release sends pointer-up (and end-drag), and a click
+	/// when it is over the object pressed and no drag began. Objects outside a Canvas get no pointer events (the game
+	/// reads Input for them); `click` (EventSystem.Click) reaches an object by name.
+	/// </summary>
+	public class StandaloneInputModule : BaseInputModule
+	{
+		PointerEventData pointer;
+
+		void Update()
+		{
+			Vector2 position = Input.mousePosition;
+			if (Input.GetMouseButtonDown(0))
+			{
+				var over = Raycast(position);
+				if (over == null) return;
+				pointer = new PointerEventData(EventSystem.current) { position = position, pressPosition = position, pointerEnter = over };
+				var down = Handler<IPointerDownHandler>(over);
+				if (down != null) Execute<IPointerDownHandler>(down, h => h.OnPointerDown(pointer));
+				pointer.pointerPress = down ?? Handler<IPointerClickHandler>(over);
+				pointer.pointerDrag = Handler<IDragHandler>(over);
+				return;
+			}
+			if (pointer == null) return;
+			pointer.delta = position - pointer.position;
+			pointer.position = position;
+			if (Input.GetMouseButtonUp(0))
+			{
+				var data = pointer;
+				pointer = null;
+				if (data.pointerPress != null) Execute<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
+				if (data.eligibleForClick && data.pointerPress != null && Handler<IPointerClickHandler>(Raycast(position)) == data.pointerPress)
+					Execute<IPointerClickHandler>(data.pointerPress, h => h.OnPointerClick(data));
+				if (data.dragging && data.pointerDrag != null) Execute<IEndDragHandler>(data.pointerDrag, h => h.OnEndDrag(data));
+				return;
+			}
+			if (pointer.pointerDrag == null || !Input.GetMouseButton(0)) return;
+			if (!pointer.dragging && (position - pointer.pressPosition).magnitude >= EventSystem.current.pixelDragThreshold)
+			{
+				pointer.dragging = true;
+				pointer.eligibleForClick = false;
+				Execute<IBeginDragHandler>(pointer.pointerDrag, h => h.OnBeginDrag(pointer));
+			}
+			if (pointer.dragging && pointer.delta != Vector2.zero) Execute<IDragHandler>(pointer.pointerDrag, h => h.OnDrag(pointer));
+		}
+
+		static void Execute<T>(GameObject go, Action<T> call) where T : class, IEventSystemHandler
+		{
+			foreach (var h in go.GetComponents<T>()) UnityPlayer.Guard(() => call(h));
+		}
+
+		/// <summary>The object itself or its nearest parent with a handler of that kind.</summary>
+		static GameObject Handler<T>(GameObject go) where T : class, IEventSystemHandler
+		{
+			for (var t = go ? go.transform : null; t != null; t = t.parent)
+				if (t.GetComponent<T>() != null) return t.gameObject;
+			return null;
+		}
+
+		/// <summary>The Graphic of a Canvas under the screen point that is drawn in front (higher sorting order, then later in the hierarchy).</summary>
+		static GameObject Raycast(Vector2 screenPoint)
+		{
+			GameObject best = null;
+			(int, List<int>) bestKey = default;
+			foreach (var g in UnityEngine.Object.FindObjectsOfType<UI.Graphic>())
+			{
+				var canvas = g.canvas;
+				if (!g.raycastTarget || !g.isActiveAndEnabled || canvas == null || !Reachable(g.transform)) continue;
+				var cam = canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
+				if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, screenPoint, cam)) continue;
+				var key = (canvas.sortingOrder, Order(g.transform));
+				if (best == null || Compare(key, bestKey) > 0) { best = g.gameObject; bestKey = key; }
+			}
+			return best;
+		}
+
+		static bool Reachable(Transform t)
+		{
+			for (; t != null; t = t.parent)
+			{
+				var group = t.GetComponent<CanvasGroup>();
+				if (group != null && !group.blocksRaycasts) return false;
+				if (group != null && group.ignoreParentGroups) return true;
+			}
+			return true;
+		}
+
+		static List<int> Order(Transform t)
+		{
+			var path = new List<int>();
+			for (; t != null; t = t.parent) path.Insert(0, t.GetSiblingIndex());
+			return path;
+		}
+
+		static int Compare((int, List<int>) a, (int, List<int>) b)
+		{
+			if (a.Item1 != b.Item1) return a.Item1.CompareTo(b.Item1);
+			for (int i = 0; i < Math.Min(a.Item2.Count, b.Item2.Count); i++)
+				if (a.Item2[i] != b.Item2[i]) return a.Item2[i].CompareTo(b.Item2[i]);
+			return a.Item2.Count.CompareTo(b.Item2.Count);
+		}
+	}
 	public abstract class BaseRaycaster : UIBehaviour { }
 	public class PhysicsRaycaster : BaseRaycaster { }
 

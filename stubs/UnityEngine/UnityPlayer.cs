@@ -349,9 +349,11 @@ namespace UnityEngine
 		/// <summary>Destroys every scene object that is not kept across loads (a scene change).</summary>
 		internal static void UnloadScene()
 		{
-			foreach (var go in objects.ToArray())
-				if (!go.destroyed && !go.isAsset && go.transform.parent == null && go.sceneRef != SceneManagement.Scene.dontDestroyOnLoad)
-					DestroyGameObject(go);
+			var roots = objects.Where(go => !go.destroyed && !go.isAsset && go.transform.parent == null && go.sceneRef != SceneManagement.Scene.dontDestroyOnLoad).ToArray();
+			// As Unity does, every script of the scene is disabled before any is destroyed.
+			foreach (var mb in roots.SelectMany(go => go.GetComponentsInChildren<MonoBehaviour>(true)))
+				if (mb.enabledCalled) { mb.enabledCalled = false; Messages.Send(mb, "OnDisable", null); }
+			foreach (var go in roots) DestroyGameObject(go);
 			pendingDestroys.RemoveAll(d => !d.obj);
 			objects.RemoveAll(g => g.destroyed);
 			behaviours.RemoveAll(b => b.destroyed);

@@ -37,6 +37,7 @@ namespace Lannodex.Tests
 				Assert.Contains("meter BossHud/BossLifeMeter: 100%", screens[0]);
 				Assert.Equal(". . . -[88] . . . -[88] . -[88] .", Game.Row(screens[0], 1));
 				Assert.Contains("meter BossHud/BossLifeMeter: 80%", screens[1]);
+				Assert.Contains("boss animations: CastState GetHitState", screens[1]);
 				Assert.Equal(". . . . . . . -[88] . -[88] .", Game.Row(screens[1], 1));
 				Assert.Contains("meter BossHud/BossLifeMeter: 60%", screens[2]);
 				Assert.Equal(Count(screens[1], "r") + 4, Count(screens[2], "r"));

@@ -30,9 +30,9 @@ namespace Lannodex.Tests
 				string screen = Game.LastScreen(Run(game, drag + ";" + Paint("BlueBubble", (0, 1)) + ";" + Paint("GreenBubble", (1, 1)) + ";" + Paint("YellowBubble", (2, 1))
 					+ ";" + Paint("PurpleBubble", (3, 1)) + ";" + Paint("TealBubble", (4, 1)) + ";" + Paint("CoverBubble", (0, 0), (9, 0)) + ";" + Paint("FreezeBall", (1, 0))
 					+ ";" + Paint("PrimeExplodePrimed", (2, 0)) + ";" + Paint("MovingSteelLeft", (3, 0)) + ";" + Paint("ThreeWayBlast", (4, 0))
-					+ ";" + Paint("ItemBubblePaintable-Mushroom", (5, 0)) + ";" + Paint("RainbowBubble", (6, 0))
+					+ ";" + Paint("ItemBubblePaintable-Mushroom", (5, 0)) + ";" + Paint("RainbowBubble", (6, 0)) + ";" + Paint("IngredientBubblePaintable-item1", (7, 0))
 					+ ";" + Paint("NpcBubblePaintable-Smurfette", (5, 3)) + ";" + Paint("RemoveLayer", (9, 0)) + ";" + Paint("RemoveBubble", (10, 0))));
-				Assert.Equal("-[12] -[88] -[11] -[25] -[19] -[2] -[6] r r r .", Game.Row(screen, 0));
+				Assert.Equal("-[12] -[88] -[11] -[25] -[19] -[2] -[6] r[29] r r .", Game.Row(screen, 0));
 				Assert.Equal("b g y p t . . . . . .", Game.Row(screen, 1));
 				Assert.Equal(new[] { ". . . . . -[33] -[33] . . . .", ". . . . -[33] -[33] -[33] . . . .", ". . . . . -[33] -[33] . . . ." }, new[] { 2, 3, 4 }.Select(r => Game.Row(screen, r)));
 				Assert.Contains("NpcBubble(Clone)/m_levelEditorText: Smurfette", screen);

@@ -113,10 +113,11 @@ namespace Lannodex.Tests
 		{
 			using (var game = new Game())
 			{
-				string output = Run(game, 4, Miss + ";key Escape;wait 1;screen;click quitButton;wait 1;screen;click confirmButton;wait 2");
+				string output = Run(game, 4, Miss + ";key Escape;wait 1;click bgmToggle;screen;click quitButton;wait 1;screen;click confirmButton;wait 2");
 				string[] screens = output.Split("== screen");
 				Assert.Contains("popup PausePopup", screens[screens.Length - 2]);
-				Assert.Contains("toggle bgmToggle: on", screens[screens.Length - 2]);
+				Assert.Contains("toggle bgmToggle: off", screens[screens.Length - 2]);
+				Assert.Contains("\"bgmVolume\": 0.0", System.IO.File.ReadAllText(System.IO.Path.Combine(game.data, "playerprefs.json")));
 				Assert.Contains("popup LoseHeartWarningPopup", screens[screens.Length - 1]);
 				Assert.Equal(4, (int)game.Save()["hearts"]);
 			}
@@ -173,6 +174,28 @@ namespace Lannodex.Tests
 				Assert.Contains("queue: -[6] g", screen);
 				Assert.DoesNotContain("m_rainbowBubbleButton/m_quantityText", screen);
 			}
+		}
+
+		[Fact]
+		public void TutorialOpensOnItsTurnLetsOnlyTheShotThroughAndIsNotShownAgainOnceWon()
+		{
+			using (var game = new Game())
+			{
+				string output = Run(game, 1, "key Escape;wait 1;screen;" + Game.Shot("425 940") + ";screen;wait 12");
+				string[] screens = output.Split("== screen");
+				Assert.Contains("popup FtueOnePanelPopup", screens[screens.Length - 2]);
+				Assert.Contains("text Text: Drag to aim", screens[screens.Length - 2]);
+				Assert.DoesNotContain("PausePopup", screens[screens.Length - 2]);
+				Assert.DoesNotContain("FtueOnePanelPopup", screens[screens.Length - 1]);
+				Assert.DoesNotContain("FtueOnePanelPopup", Game.LastScreen(Run(game, 1, "")));
+			}
+		}
+
+		[Fact]
+		public void SpaceSwapsTheQueue()
+		{
+			using (var game = new Game())
+				Assert.Contains("queue: g b |", Game.LastScreen(Run(game, 4, "key Space;wait 1;screen")));
 		}
 	}
 }

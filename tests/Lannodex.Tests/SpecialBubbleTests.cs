@@ -9,7 +9,7 @@ namespace Lannodex.Tests
 	/// The special bubbles' rules, one test per trigger. A board is written as `screen` shows it, rows split by '/':
 	/// a colour letter (or '-') with an optional [type,'key':value...] of that kind's level data; '^' stacks a bubble
 	/// on the cell before it (a cover or a steel over a bubble). Each case plays its level, takes the shots (col,row
-	/// aimed at; 9,3 misses the board and only ends a turn) and compares the board after them.
+	/// aimed at; 9,3 lands apart from the bubbles and falls, only ending a turn) and compares the board after them.
 	/// </summary>
 	public class SpecialBubbleTests
 	{
