@@ -39,7 +39,8 @@ namespace UnityEngine.Events
 			foreach (var t in targets)
 			{
 				var m = t.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public)
-					.FirstOrDefault(x => x.Name == call.method && x.GetParameters().Length <= args.Length);
+					.FirstOrDefault(x => x.Name == call.method && x.GetParameters().Length <= args.Length
+						&& x.GetParameters().Select((p, i) => args[i] == null || p.ParameterType.IsInstanceOfType(args[i])).All(fits => fits));
 				if (m == null) continue;
 				m.Invoke(t, args.Take(m.GetParameters().Length).ToArray());
 				return;

@@ -197,5 +197,55 @@ namespace Lannodex.Tests
 			using (var game = new Game())
 				Assert.Contains("queue: g b |", Game.LastScreen(Run(game, 4, "key Space;wait 1;screen")));
 		}
+
+		[Theory]
+		[InlineData("Bounce", "-[43]", "y . . r . . . r r g g")]
+		[InlineData("North", "-[44]", "y . . r . . . r r g g")]
+		[InlineData("V Split", "-[45]", ". . . . . . . r r g g")]
+		public void EachSuperTypeGoesIntoTheQueueAndBlasts(string super, string bubble, string row0)
+		{
+			// Level 4's board with the super type asked for.
+			string Cell(int col, int row, int colour) => "{\"bubbleType\":1,\"bubbleData\":{\"col\":" + col + ",\"row\":" + row + ",\"colorMask\":" + colour + ",\"isRandomizable\":false,\"randomType\":0,\"isRandomComplement\":false,\"randomComplementMethod\":0}}";
+			Game.PutTestLevel("Super" + super[0], "{\"gameMode\":\"PopBubbles\",\"superType\":\"" + super + "\",\"superColor\":\"blue\",\"superBubblesRequired\":3,\"rowCount\":6," +
+				"\"levelSettings\":{\"bubbleCount\":10,\"startingBubbles\":[1,4,2,4]},\"bubbles\":[" + string.Join(",", new[] { 8, 8, 2, 2, 1, 1, 0, 2, 2, 4, 4 }
+				.Select((colour, col) => Cell(col, 0, colour)).Where((c, col) => col != 6)) + "," + Cell(4, 1, 32) + "]}");
+			using (var game = new Game())
+			{
+				string output = game.Run("LannodexGameplay", "wait 4;" + Game.Shot("425 1168") + ";click SuperButton;wait 1;screen;" + Game.Shot("100 1168") + ";screen", "--testing", "Test/Super" + super[0]);
+				string[] screens = output.Split("== screen");
+				Assert.Contains("queue: " + bubble + " g r", screens[screens.Length - 2]);
+				Assert.Equal(row0, Game.Row(Game.LastScreen(output), 0));
+			}
+		}
+
+		[Fact]
+		public void ReplayingWithNoHeartsLeftOffersARefillForCoins()
+		{
+			using (var game = Player(500, "{}"))
+			{
+				game.EditSave(save => { save["hearts"] = 1; save["heartReplenishStartTime"] = System.DateTimeOffset.Now; });
+				string output = Run(game, 4, Miss + ";" + Miss + ";" + Miss + ";" + Miss + ";wait 6;click closeButton;wait 1;click confirmButton;wait 2;screen;click confirmButton;wait 2;screen");
+				string[] screens = output.Split("== screen");
+				Assert.Contains("popup NoHeartsPopup", screens[screens.Length - 2]);
+				Assert.Contains("popup LevelInfoPopup", screens[screens.Length - 1]);
+				var save = game.Save();
+				Assert.Equal(5, (int)save["hearts"]);
+				Assert.Equal(410, (int)save["coins"]);
+			}
+		}
+
+		[Theory]
+		[InlineData("confirmButton", 450)]
+		[InlineData("attachPoint/RewardedVideo/btnWatch", 500)]
+		public void SecondChanceForCoinsOrAVideoGivesFiveMoreBubbles(string button, int coinsLeft)
+		{
+			using (var game = Player(500, "{}"))
+			{
+				string output = Run(game, 4, Miss + ";" + Miss + ";" + Miss + ";" + Miss + ";wait 6;click " + button + ";wait 2;screen");
+				Assert.Contains("bubbles left 5", Game.LastScreen(output));
+				Assert.DoesNotContain("SecondChancePopup", Game.LastScreen(output));
+				Assert.Equal(coinsLeft, (int)game.Save()["coins"]);
+			}
+		}
 	}
 }

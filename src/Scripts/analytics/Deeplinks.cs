@@ -26,11 +26,15 @@ namespace Sony
             }
         }
 
+        // The publisher layer's start-up called Init; nothing in the game does, so the scene's Deeplinks starts itself.
+        void Awake() { Init(); }
+
         public static void ProcessSavedDeeplink(Action onComplete)
         {
             deeplinkPopupOpen = (savedDeeplink == "showShop" || savedDeeplink == "showSettings");
 
             Process(savedDeeplink);
+            savedDeeplink = string.Empty; // processed once: a later visit of the collection must not grant it again
 
             if (instance != null)
             {

@@ -265,6 +265,8 @@ namespace QuameVio.Lannodex
             popup.SfxToggleEvent -= ToggleSfx;
             popupService.ClosePopup(popup);
 
+            Sony.Deeplinks.deeplinkPopupOpen = false;
+
             Sony.Analytics.DDNA_Basic_Event("collection_settingsClosed");
         }
 
