@@ -29,7 +29,7 @@ namespace Lannodex.Host
 			var background = Object.FindObjectOfType<QuameVio.Lannodex.LocationBackgroundSetter>()?.GetComponent<SpriteRenderer>();
 			if (background != null && background.sprite != null) output.WriteLine("background: " + background.sprite.name);
 			var boss = Object.FindObjectOfType<BossAnimationController>()?.GetComponentInChildren<Animator>(true);
-			if (boss != null) output.WriteLine("boss animations: " + string.Join(" ", boss.triggers));
+			if (boss != null) output.WriteLine("boss animations: " + string.Join(" ", boss.triggers) + (boss.gameObject.activeSelf ? "; shown" : "; hidden") + "; WhichIdle " + boss.GetInteger("WhichIdle"));
 			foreach (var g in shown.Where(g => OpenPopupOf(g) == null))
 				Describe(g, output, "", null);
 		}

@@ -4,7 +4,8 @@
 // makes every login come back cancelled. The session is kept, as the SDK keeps its token, so a later start is
 // still signed in until LogOut. Graph calls, app requests and feed posts are answered from the local store
 // (StandInFacebook, Application.persistentDataPath/facebook.json). Callbacks are called at once, inside the call,
-// each through UnityPlayer.Guard (an exception in a callback is logged and counted, as Unity does).
+// each through UnityPlayer.Guard (an exception in a callback is logged and counted, as Unity does); a Graph call
+// (FB.API) is answered at the end of the frame, as an answer over the network comes after the call.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -112,7 +113,13 @@ namespace Facebook.Unity
 			var result = IsLoggedIn
 				? StandInFacebook.Graph(query, method, formData)
 				: Result.Failure("An active access token must be used to query information about the current user.");
-			Deliver(callback, result);
+			// A Graph answer comes over the network: after the call, at the end of the frame.
+			if (callback != null)
+			{
+				Action answer = null;
+				answer = () => { UnityPlayer.LateFrame -= answer; Deliver(callback, result); };
+				UnityPlayer.LateFrame += answer;
+			}
 		}
 
 		public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null,

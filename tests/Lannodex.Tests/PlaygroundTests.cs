@@ -49,6 +49,7 @@ namespace Lannodex.Tests
 				string screen = Game.LastScreen(output);
 				foreach (var trigger in new[] { "CastState", "DeathState", "GetHitState", "RaiseBubblesState" })
 					Assert.Contains(" " + trigger, screen.Substring(screen.IndexOf("boss animations:")));
+				Assert.Contains("; shown; WhichIdle 1", screen);
 				Assert.Contains("BossAnimationController.Intro() is running", output);
 				Assert.Contains("Couldn't find configuration for BossRaiseBubbles AudioClip", output);
 			}
