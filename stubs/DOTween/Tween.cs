@@ -91,7 +91,7 @@ namespace DG.Tweening
 		{
 			tween.target = target;
 			tween.duration = duration;
-			DOTweenDriver.Add(tween);
+			DOTweenDriver.Add(tween.Advance);
 			return tween;
 		}
 	}
@@ -188,13 +188,16 @@ namespace DG.Tweening
 		}
 	}
 
-	/// <summary>The hidden object that runs the tweens each frame (DOTween's own "[DOTween]" object).</summary>
+	/// <summary>
+	/// The hidden object that runs the tweens each frame (DOTween's own "[DOTween]" object); iTween's moves run on it too.
+	/// A tween is its step: it moves on by dt seconds and answers false once it has finished.
+	/// </summary>
 	internal sealed class DOTweenDriver : MonoBehaviour
 	{
 		static DOTweenDriver instance;
-		static readonly List<Tween> tweens = new List<Tween>();
+		static readonly List<Func<float, bool>> tweens = new List<Func<float, bool>>();
 
-		internal static void Add(Tween tween)
+		internal static void Add(Func<float, bool> tween)
 		{
 			if (!instance)
 			{
@@ -212,7 +215,7 @@ namespace DG.Tweening
 			if (instance != this) return;
 			float dt = Time.deltaTime;
 			foreach (var tween in tweens.ToArray())
-				if (!tween.Advance(dt)) tweens.Remove(tween);
+				if (!tween(dt)) tweens.Remove(tween);
 		}
 	}
 }

@@ -1,10 +1,11 @@
-// Stand-in for MiniJSON, the Prime31-style global class (Hashtable based): jsonDecode hands on to Newtonsoft.Json
+// Stand-in for MiniJSON, the Prime31-style global class (Hashtable based): jsonDecode reads as the Facebook stand-in's Json
 // and gives objects as Hashtable, arrays as ArrayList, every number as double, strings, bools and null (null too
 // when the text is empty or not JSON); jsonEncode writes a Hashtable/IDictionary, ArrayList/IEnumerable, string,
 // bool, number or null as JSON text (whole numbers as they are, others in the shortest invariant form, 5.0 as 5;
 // an enum or anything else as its ToString() string).
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using Newtonsoft.Json;
@@ -13,26 +14,7 @@ public class MiniJSON
 {
 	public static object jsonDecode(string json)
 	{
-		if (string.IsNullOrEmpty(json))
-		{
-			return null;
-		}
-		try
-		{
-			using (var reader = new JsonTextReader(new StringReader(json)) { DateParseHandling = DateParseHandling.None, FloatParseHandling = FloatParseHandling.Double })
-			{
-				if (!reader.Read())
-				{
-					return null;
-				}
-				var value = ReadValue(reader);
-				return reader.Read() ? null : value;
-			}
-		}
-		catch (JsonException)
-		{
-			return null;
-		}
+		return ToHashtables(Facebook.MiniJSON.Json.Deserialize(json));
 	}
 
 	public static string jsonEncode(object json)
@@ -47,37 +29,29 @@ public class MiniJSON
 		}
 	}
 
-	static object ReadValue(JsonReader reader)
+	/// <summary>The Facebook stand-in's reading (dictionaries, lists, long or double) as this class gives it.</summary>
+	static object ToHashtables(object value)
 	{
-		switch (reader.TokenType)
+		switch (value)
 		{
-			case JsonToken.StartObject:
+			case Dictionary<string, object> obj:
 				var table = new Hashtable();
-				while (reader.Read() && reader.TokenType == JsonToken.PropertyName)
+				foreach (var entry in obj)
 				{
-					var key = (string)reader.Value;
-					reader.Read();
-					table[key] = ReadValue(reader);
+					table[entry.Key] = ToHashtables(entry.Value);
 				}
 				return table;
-			case JsonToken.StartArray:
+			case List<object> items:
 				var list = new ArrayList();
-				while (reader.Read() && reader.TokenType != JsonToken.EndArray)
+				foreach (var item in items)
 				{
-					list.Add(ReadValue(reader));
+					list.Add(ToHashtables(item));
 				}
 				return list;
-			case JsonToken.Integer:
-			case JsonToken.Float:
-				return Convert.ToDouble(reader.Value, CultureInfo.InvariantCulture);
-			case JsonToken.String:
-			case JsonToken.Boolean:
-				return reader.Value;
-			case JsonToken.Null:
-			case JsonToken.Undefined:
-				return null;
+			case long number:
+				return (double)number;
 			default:
-				throw new JsonReaderException("Unexpected token " + reader.TokenType);
+				return value;
 		}
 	}
 

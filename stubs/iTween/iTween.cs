@@ -1,5 +1,5 @@
 // Stand-in for iTween (global class iTween): MoveBy with its Hashtable arguments, eased and looped on the engine
-// clock (Time.deltaTime) from a hidden driver object. Only what src/ calls.
+// clock (Time.deltaTime) from DOTween's stand-in driver object. Only what src/ calls.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,7 +36,7 @@ public static class iTween
 			pingPong = a.TryGetValue("looptype", out v) && (v is LoopType l ? l == LoopType.pingPong : string.Equals(v?.ToString(), "pingpong", StringComparison.OrdinalIgnoreCase)),
 			onComplete = a.TryGetValue("oncomplete", out v) ? v as string : null,
 		};
-		iTweenDriver.Add(move);
+		DG.Tweening.DOTweenDriver.Add(move.Advance);
 	}
 
 	/// <summary>One MoveBy: the object travels by the amount; with pingPong it goes there and back for ever.</summary>
@@ -72,34 +72,6 @@ public static class iTween
 			if (!done) return true;
 			if (!string.IsNullOrEmpty(onComplete)) target.SendMessage(onComplete, null, SendMessageOptions.DontRequireReceiver);
 			return false;
-		}
-	}
-
-	/// <summary>The hidden object that runs the moves each frame.</summary>
-	internal sealed class iTweenDriver : MonoBehaviour
-	{
-		static iTweenDriver instance;
-		static readonly List<MoveByTween> tweens = new List<MoveByTween>();
-
-		internal static void Add(MoveByTween tween)
-		{
-			if (!instance)
-			{
-				// A new driver means a new world (the old one was reset): its moves went with it.
-				tweens.Clear();
-				var go = new GameObject("[iTween]", false);
-				DontDestroyOnLoad(go);
-				instance = go.AddComponent<iTweenDriver>();
-			}
-			tweens.Add(tween);
-		}
-
-		void Update()
-		{
-			if (instance != this) return;
-			float dt = Time.deltaTime;
-			foreach (var tween in tweens.ToArray())
-				if (!tween.Advance(dt)) tweens.Remove(tween);
 		}
 	}
 }
