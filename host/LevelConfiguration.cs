@@ -1,8 +1,7 @@
 // The level configuration that a scene before LannodexGameplay would have left (BaseGameInitializer keeps it
 // between scenes), given on the start's command line: --level N (1-based), --testing FILE (a level of
-// Resources/LevelData played as a test), --endless N, --boosters Aimline,SuperFill.
-using System.Collections.Generic;
-using System.Linq;
+// Resources/LevelData played as a test), --endless N. Pre-level boosters come only from the level-info popup, which
+// takes them from the inventory or sells them.
 using QuameVio.BubbleShooter;
 
 namespace Lannodex.Host
@@ -23,9 +22,6 @@ namespace Lannodex.Host
 				case "endless":
 					BaseGameInitializer.SetLevelConfiguration(BaseGameInitializer.isEndlessKey, true);
 					BaseGameInitializer.SetLevelConfiguration(BaseGameInitializer.levelIndexKey, int.Parse(value));
-					break;
-				case "boosters":
-					BaseGameInitializer.SetLevelConfiguration(QuameVio.Lannodex.MivilinGameInitializer.startBoostersKey, new HashSet<string>(value.Split(',').Select(b => b.Trim())));
 					break;
 			}
 		}

@@ -18,7 +18,7 @@ namespace Lannodex.Host
 			}
 			if (scene == null)
 			{
-				Console.Error.WriteLine("usage: dotnet run --project host -- <Scene> [--script FILE] [--level N] [--testing FILE] [--endless N] [--boosters A,B]");
+				Console.Error.WriteLine("usage: dotnet run --project host -- <Scene> [--script FILE] [--level N] [--testing FILE] [--endless N]");
 				Console.Error.WriteLine("scenes: " + string.Join(", ", Scenes.Names));
 				return 2;
 			}
