@@ -284,6 +284,7 @@ namespace QuameVio.ServerService
                 if (fileUrls.ContainsKey(fileNameWithExt) && isDoneFetchingUrlsAndTimestamps)
                 {
                     m_fileInfoDictionary[fileNameWithExt].DownloadURL = fileUrls[fileNameWithExt];
+                    m_fileInfoDictionary[fileNameWithExt].LastModifiedOnServer = newTimestamps[fileNameWithExt];
                 }
                 else
                 {
