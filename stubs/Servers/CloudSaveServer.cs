@@ -32,31 +32,18 @@ namespace Lannodex.Servers
 		/// <summary>The host the game's addresses name.</summary>
 		public const string Host = "playerdata.example";
 		/// <summary>The secret LannodexDynamoDB signs with.</summary>
-		public const string DefaultSecret = "YOUR_SECURITY_SIGNATURE";
+		const string secret = "YOUR_SECURITY_SIGNATURE";
 
-		static StandInHttpServer server;
-		static string folder, secret;
+		static string folder;
 
-		/// <summary>Starts the server on 127.0.0.1 (a free port when 0), keeping its records in dataFolder, points
-		/// playerdata.example at it (WWW.hostOverrides) and returns its base URL. A running one is stopped first.</summary>
-		public static string Start(string dataFolder, int port = 0, string sharedSecret = DefaultSecret)
+		/// <summary>Starts the server on 127.0.0.1, keeping its records in dataFolder, points playerdata.example at it
+		/// (WWW.hostOverrides) and returns its base URL.</summary>
+		public static string Start(string dataFolder)
 		{
-			Stop();
 			folder = dataFolder;
-			secret = sharedSecret;
 			Directory.CreateDirectory(Path.Combine(folder, "players"));
 			Directory.CreateDirectory(Path.Combine(folder, "gifts"));
-			server = StandInHttpServer.Start(port, Answer);
-			WWW.hostOverrides[Host] = server.baseUrl;
-			return server.baseUrl;
-		}
-
-		public static void Stop()
-		{
-			if (server == null) return;
-			server.Stop();
-			if (WWW.hostOverrides.TryGetValue(Host, out var url) && url == server.baseUrl) WWW.hostOverrides.Remove(Host);
-			server = null;
+			return StandInHttpServer.Start(Host, Answer);
 		}
 
 		/// <summary>The record kept for a player id (the "playerData" object last saved), or null.</summary>

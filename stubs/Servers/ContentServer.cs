@@ -20,27 +20,15 @@ namespace Lannodex.Servers
 		public const string Host = "content.example";
 		const string TocName = "TOC.json";
 
-		static StandInHttpServer server;
 		static string folder;
 
-		/// <summary>Starts the server on 127.0.0.1 (a free port when 0) serving contentFolder, points content.example at it
-		/// (WWW.hostOverrides) and returns its base URL. A running one is stopped first.</summary>
-		public static string Start(string contentFolder, int port = 0)
+		/// <summary>Starts the server on 127.0.0.1 serving contentFolder, points content.example at it
+		/// (WWW.hostOverrides) and returns its base URL.</summary>
+		public static string Start(string contentFolder)
 		{
-			Stop();
 			folder = contentFolder;
 			Directory.CreateDirectory(folder);
-			server = StandInHttpServer.Start(port, Answer);
-			WWW.hostOverrides[Host] = server.baseUrl;
-			return server.baseUrl;
-		}
-
-		public static void Stop()
-		{
-			if (server == null) return;
-			server.Stop();
-			if (WWW.hostOverrides.TryGetValue(Host, out var url) && url == server.baseUrl) WWW.hostOverrides.Remove(Host);
-			server = null;
+			return StandInHttpServer.Start(Host, Answer);
 		}
 
 		static StandInAnswer Answer(HttpListenerRequest request, string body)

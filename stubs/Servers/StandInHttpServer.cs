@@ -30,26 +30,24 @@ namespace Lannodex.Servers
 		/// <summary>The server's address, "http://127.0.0.1:port" (no slash at the end).</summary>
 		public string baseUrl { get; }
 
-		StandInHttpServer(int port, Func<HttpListenerRequest, string, StandInAnswer> answer)
+		StandInHttpServer(Func<HttpListenerRequest, string, StandInAnswer> answer)
 		{
 			this.answer = answer;
-			baseUrl = "http://127.0.0.1:" + (port > 0 ? port : FreePort());
+			baseUrl = "http://127.0.0.1:" + FreePort();
 			listener.Prefixes.Add(baseUrl + "/");
 		}
 
-		/// <summary>Starts listening on the port (a free one when 0) and answers each request with answer(request, body).</summary>
-		public static StandInHttpServer Start(int port, Func<HttpListenerRequest, string, StandInAnswer> answer)
+		/// <summary>
+		/// Starts listening on a free port, answers each request with answer(request, body), points the host the game's
+		/// addresses name at it (WWW.hostOverrides) and returns its address.
+		/// </summary>
+		public static string Start(string host, Func<HttpListenerRequest, string, StandInAnswer> answer)
 		{
-			var server = new StandInHttpServer(port, answer);
+			var server = new StandInHttpServer(answer);
 			server.listener.Start();
 			new Thread(server.Listen) { IsBackground = true, Name = "StandInHttpServer " + server.baseUrl }.Start();
-			return server;
-		}
-
-		public void Stop()
-		{
-			if (listener.IsListening) listener.Stop();
-			listener.Close();
+			UnityEngine.WWW.hostOverrides[host] = server.baseUrl;
+			return server.baseUrl;
 		}
 
 		static int FreePort()

@@ -15,25 +15,10 @@ namespace Lannodex.Servers
 		/// <summary>Every push received since the start, in order.</summary>
 		public static readonly List<(string pushKey, string user, string message)> pushes = new List<(string, string, string)>();
 
-		static StandInHttpServer server;
-
-		/// <summary>Starts the server on 127.0.0.1 (a free port when 0), points service.swrve.com at it (WWW.hostOverrides)
-		/// and returns its base URL. A running one is stopped first; the pushes are cleared.</summary>
-		public static string Start(int port = 0)
+		/// <summary>Starts the server on 127.0.0.1, points service.swrve.com at it (WWW.hostOverrides) and returns its base URL.</summary>
+		public static string Start()
 		{
-			Stop();
-			lock (pushes) pushes.Clear();
-			server = StandInHttpServer.Start(port, Answer);
-			WWW.hostOverrides[Host] = server.baseUrl;
-			return server.baseUrl;
-		}
-
-		public static void Stop()
-		{
-			if (server == null) return;
-			server.Stop();
-			if (WWW.hostOverrides.TryGetValue(Host, out var url) && url == server.baseUrl) WWW.hostOverrides.Remove(Host);
-			server = null;
+			return StandInHttpServer.Start(Host, Answer);
 		}
 
 		static StandInAnswer Answer(HttpListenerRequest request, string body)
