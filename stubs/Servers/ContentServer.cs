@@ -10,7 +10,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using Newtonsoft.Json.Linq;
-using UnityEngine;
 
 namespace Lannodex.Servers
 {

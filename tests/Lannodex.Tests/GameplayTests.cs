@@ -8,6 +8,8 @@ namespace Lannodex.Tests
 		const string Play = "wait 1;click playButton;wait 4;screen";
 		// Level 4: four bubbles (blue, green, red, green) under "y y r r b b . r r g g" with a teal hanging below the blues.
 		static string Miss => Game.Shot("100 900");
+		// Level 4's four bubbles all missed, then time for the second-chance popup.
+		static string OutOfBubbles => string.Join(";", Enumerable.Repeat(Miss, 4)) + ";wait 6";
 
 		static string Run(Game game, int level, string commands) => game.Run("LannodexGameplay", Play + ";" + commands, "--level", level.ToString());
 
@@ -88,7 +90,7 @@ namespace Lannodex.Tests
 		{
 			using (var game = new Game())
 			{
-				string output = Run(game, 4, Miss + ";" + Miss + ";" + Miss + ";" + Miss + ";wait 6;screen;click closeButton;wait 1;screen;click closeButton;wait 2");
+				string output = Run(game, 4, OutOfBubbles + ";screen;click closeButton;wait 1;screen;click closeButton;wait 2");
 				string[] screens = output.Split("== screen");
 				Assert.Contains("popup SecondChancePopup", screens[screens.Length - 2]);
 				Assert.Contains("text m_buySecondLifeCoinsText: 50", screens[screens.Length - 2]);
@@ -224,7 +226,7 @@ namespace Lannodex.Tests
 			using (var game = Player(500, "{}"))
 			{
 				game.EditSave(save => { save["hearts"] = 1; save["heartReplenishStartTime"] = System.DateTimeOffset.Now; });
-				string output = Run(game, 4, Miss + ";" + Miss + ";" + Miss + ";" + Miss + ";wait 6;click closeButton;wait 1;click confirmButton;wait 2;screen;click confirmButton;wait 2;screen");
+				string output = Run(game, 4, OutOfBubbles + ";click closeButton;wait 1;click confirmButton;wait 2;screen;click confirmButton;wait 2;screen");
 				string[] screens = output.Split("== screen");
 				Assert.Contains("popup NoHeartsPopup", screens[screens.Length - 2]);
 				Assert.Contains("popup LevelInfoPopup", screens[screens.Length - 1]);
@@ -241,7 +243,7 @@ namespace Lannodex.Tests
 		{
 			using (var game = Player(500, "{}"))
 			{
-				string output = Run(game, 4, Miss + ";" + Miss + ";" + Miss + ";" + Miss + ";wait 6;click " + button + ";wait 2;screen");
+				string output = Run(game, 4, OutOfBubbles + ";click " + button + ";wait 2;screen");
 				Assert.Contains("bubbles left 5", Game.LastScreen(output));
 				Assert.DoesNotContain("SecondChancePopup", Game.LastScreen(output));
 				Assert.Equal(coinsLeft, (int)game.Save()["coins"]);
