@@ -74,7 +74,14 @@ namespace Lannodex.Host
 			}
 			var queue = shooter?.bubbleQueue;
 			if (queue != null)
+			{
 				output.WriteLine("queue: " + string.Join(" ", queue.bubbles.Select(Code)) + " | bubbles left " + queue.bubbleCount);
+				if (queue.activeBubble != null && Camera.main != null)
+				{
+					Vector2 first = Camera.main.WorldToScreenPoint(queue.activeBubble.gameObject.transform.position), launcher = Camera.main.WorldToScreenPoint(queue.transform.position);
+					output.WriteLine(string.Format(CultureInfo.InvariantCulture, "  the first on screen at {0:F0} {1:F0}; the launcher at {2:F0} {3:F0}", first.x, first.y, launcher.x, launcher.y));
+				}
+			}
 		}
 
 		/// <summary>A bubble as the screen shows it: its colour's letter, and its type id when it is not a plain bubble.</summary>

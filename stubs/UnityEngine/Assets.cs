@@ -117,7 +117,10 @@ namespace UnityEngine
 		public bool IsTag(string tag) => false;
 	}
 
-	/// <summary>Keeps the parameters the code sets and a current state named after the last trigger; plays no clips.</summary>
+	/// <summary>
+	/// Keeps the parameters the code sets and a current state named after the last trigger; plays no clips, but puts
+	/// named children where the state's animation ends when the animator's data holds that pose.
+	/// </summary>
 	public class Animator : Behaviour
 	{
 		public const float StateLength = 0.5f;
@@ -129,11 +132,19 @@ namespace UnityEngine
 		public bool applyRootMotion;
 		public AnimatorCullingMode cullingMode;
 		public AnimatorUpdateMode updateMode;
+		/// <summary>The pose each state's animation ends in: per state, the local positions of named children.</summary>
+		public Dictionary<string, Dictionary<string, Vector3>> poses;
 		string state = "Entry";
 		float stateStart;
 
 		public static int StringToHash(string name) => name == null ? 0 : name.GetHashCode();
-		void Enter(string name) { state = name; stateStart = Time.time; }
+		void Enter(string name)
+		{
+			state = name;
+			stateStart = Time.time;
+			if (poses != null && poses.TryGetValue(name, out var pose))
+				foreach (var child in pose) transform.Find(child.Key).localPosition = child.Value;
+		}
 
 		public void SetTrigger(string name) { parameters[name] = true; triggers.Add(name); Enter(name); }
 		public void SetTrigger(int id) => SetTrigger(id.ToString());

@@ -35,12 +35,16 @@ namespace Lannodex.Tests
 		{
 			using (var game = new Game())
 			{
-				// Aimed far left and low: the bubble bounces off the left wall and lands on the right half of the board.
-				string screen = Game.LastScreen(Run(game, 4, Game.Shot("20 300") + ";screen"));
+				// Aimed far left and low: the bubble bounces off the left wall and lands on the right half of the board;
+				// the next bubble, shot the same way from the launcher, lands under it.
+				string output = Run(game, 4, Game.Shot("20 300") + ";screen;" + Game.Shot("20 300") + ";screen");
+				string screen = output.Split("== screen")[^2];
 				Assert.Equal("y y r r b b . r r g g", Game.Row(screen, 0));
 				string[] row1 = Game.Row(screen, 1).Split(' ');
 				Assert.Equal("b", row1.Skip(6).Single(c => c != "."));
 				Assert.Contains("bubbles left 3", screen);
+				Assert.Equal(". . . . . . g . . . .", Game.Row(Game.LastScreen(output), 2));
+				Assert.Contains("the first on screen at 360 141; the launcher at 360 141", Game.LastScreen(output));
 			}
 		}
 
@@ -194,10 +198,14 @@ namespace Lannodex.Tests
 		}
 
 		[Fact]
-		public void SpaceSwapsTheQueue()
+		public void SpaceSwapsTheQueueAndTheSwappedBubbleSticksInTheTopRow()
 		{
 			using (var game = new Game())
-				Assert.Contains("queue: g b |", Game.LastScreen(Run(game, 4, "key Space;wait 1;screen")));
+			{
+				string output = Run(game, 4, "key Space;wait 1;screen;" + Game.Shot("425 1168") + ";screen");
+				Assert.Contains("queue: g b |", output.Split("== screen")[^2]);
+				Assert.Equal("y y r r b b g r r g g", Game.Row(Game.LastScreen(output), 0));
+			}
 		}
 
 		[Theory]

@@ -9,7 +9,7 @@ namespace Lannodex.Tests
 	/// The special bubbles' rules, one test per trigger. A board is written as `screen` shows it, rows split by '/':
 	/// a colour letter (or '-') with an optional [type,'key':value...] of that kind's level data; '^' stacks a bubble
 	/// on the cell before it (a cover or a steel over a bubble). Each case plays its level, takes the shots (col,row
-	/// aimed at; 9,3 lands apart from the bubbles and falls, only ending a turn) and compares the board after them.
+	/// aimed at; 9,3 sticks in the top row apart from the bubbles, only ending a turn) and compares the board after them.
 	/// </summary>
 	public class SpecialBubbleTests
 	{
@@ -82,12 +82,12 @@ namespace Lannodex.Tests
 		}
 
 		[Theory]
-		[InlineData("moving steel slides over a bubble each turn", "rrr", "...rg^-[25,'direction':1]ybp", "9,3 9,3", "...rgy-[25]p")]
+		[InlineData("moving steel slides over a bubble each turn", "rrr", "...rg^-[25,'direction':1]ybp", "9,3 9,3", "...rgy-[25]p..r/.........r")]
 		[InlineData("retractable spike turns off", "ggg", "b...gg[21,'isOn':true]g/....y.y", "5,1 5,1", "b")]
-		[InlineData("vanishing turns off", "bbb", "b...gbg/.....b[14,'isOn':true,'layer':0]", "9,3 5,1", "b...gbg/.....b")]
-		[InlineData("three-way blast turns right", "rrr", "b..ggggg/...yyyyy/....bbbb/....p-[19,'BlastIndex':0,'RotationIndex':1]tt/......yy", "9,6 5,4", "b..ggggg/...yyyyy/....bbbb/....p/.....b")]
-		[InlineData("prime explode primes", "bbb", "b.yyg-[11,'primed':false]gpp/..yg..gp", "9,3 5,1", "b.y.....p/..y....p")]
-		[InlineData("yarn ball ties a bubble, which no longer matches", "rrr", "..yg-[22,'direction':1]rrg", "9,3 6,1", "..yg-[22]rrg/......r")]
+		[InlineData("vanishing turns off", "bbb", "b...gbg/.....b[14,'isOn':true,'layer':0]", "9,3 5,1", "b...gbg...b/.....b")]
+		[InlineData("three-way blast turns right", "rrr", "b..ggggg/...yyyyy/....bbbb/....p-[19,'BlastIndex':0,'RotationIndex':1]tt/......yy", "9,6 5,4", "b..ggggg.b/...yyyyy/....bbbb/....p/.....b")]
+		[InlineData("prime explode primes", "bbb", "b.yyg-[11,'primed':false]gpp/..yg..gp", "9,3 5,1", "b.y.....p.b/..y....p")]
+		[InlineData("yarn ball ties a bubble, which no longer matches", "rrr", "..yg-[22,'direction':1]rrg", "9,3 6,1", "..yg-[22]rrg..r/......r")]
 		public void TurnKindsChangeTheBoardEachTurn(string rule, string start, string rows, string shots, string after)
 		{
 			Assert.Equal((rule, after), (rule, Play(start, rows, shots)));
@@ -97,7 +97,7 @@ namespace Lannodex.Tests
 		public void MorphTakesTheBoardsColoursInTurn()
 		{
 			string first = Play("rrr", "...rg-[13]/....r", "9,3"), second = Play("rrr", "...rg-[13]/....r", "9,3 9,3");
-			Assert.Matches(@"^\.\.\.rg[rg]\[13\]/\.\.\.\.r$", first);
+			Assert.Matches(@"^\.\.\.rg[rg]\[13\]\.\.\.\.r/\.\.\.\.r$", first);
 			Assert.NotEqual(first, second);
 		}
 
