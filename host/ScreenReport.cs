@@ -30,6 +30,8 @@ namespace Lannodex.Host
 			if (background != null && background.sprite != null) output.WriteLine("background: " + background.sprite.name);
 			var boss = Object.FindObjectOfType<BossAnimationController>()?.GetComponentInChildren<Animator>(true);
 			if (boss != null) output.WriteLine("boss animations: " + string.Join(" ", boss.triggers) + (boss.gameObject.activeSelf ? "; shown" : "; hidden") + "; WhichIdle " + boss.GetInteger("WhichIdle"));
+			var mivilin = Object.FindObjectOfType<QuameVio.Lannodex.MivilinBoard>()?.mivilinAnim;
+			if (mivilin != null) output.WriteLine("mivilin animations: " + string.Join(" ", mivilin.GetComponent<Spine.Unity.SkeletonAnimation>().AnimationState.played));
 			foreach (var g in shown.Where(g => OpenPopupOf(g) == null))
 				Describe(g, output, "", null);
 		}

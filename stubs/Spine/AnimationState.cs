@@ -95,6 +95,9 @@ namespace Spine
 		/// <summary>Raised each time an animation reaches its end (every loop of a looping one).</summary>
 		public event TrackEntryDelegate Complete;
 
+		/// <summary>The animations that began on the tracks, in order (what the skeleton showed), a repeat not counted again.</summary>
+		public readonly List<string> played = new List<string>();
+
 		internal AnimationState(SkeletonData data)
 		{
 			this.data = data;
@@ -148,6 +151,7 @@ namespace Spine
 		{
 			while (tracks.Count <= trackIndex) tracks.Add(null);
 			tracks[trackIndex] = entry;
+			if (played.Count == 0 || played[played.Count - 1] != entry.animation.name) played.Add(entry.animation.name);
 		}
 
 		/// <summary>Moves every track on by delta seconds (the skeleton component calls it each frame).</summary>
@@ -181,7 +185,7 @@ namespace Spine
 					var next = entry.next;
 					next.trackTime = entry.trackTime - next.delay;
 					next.delay = 0f;
-					tracks[i] = next;
+					SetCurrent(i, next);
 				}
 			}
 		}

@@ -37,14 +37,14 @@ namespace Lannodex.Tests
 			{
 				// Aimed far left and low: the bubble bounces off the left wall and lands on the right half of the board;
 				// the next bubble, shot the same way from the launcher, lands under it.
-				string output = Run(game, 4, Game.Shot("20 300") + ";screen;" + Game.Shot("20 300") + ";screen");
+				string output = Run(game, 4, Game.Shot("20 500") + ";screen;" + Game.Shot("20 500") + ";screen");
 				string screen = output.Split("== screen")[^2];
 				Assert.Equal("y y r r b b . r r g g", Game.Row(screen, 0));
 				string[] row1 = Game.Row(screen, 1).Split(' ');
 				Assert.Equal("b", row1.Skip(6).Single(c => c != "."));
 				Assert.Contains("bubbles left 3", screen);
-				Assert.Equal(". . . . . . g . . . .", Game.Row(Game.LastScreen(output), 2));
-				Assert.Contains("the first on screen at 360 141; the launcher at 360 141", Game.LastScreen(output));
+				Assert.Equal(". . . . . . . . . g .", Game.Row(Game.LastScreen(output), 2));
+				Assert.Contains("the first on screen at 360 181; the launcher at 360 181", Game.LastScreen(output));
 			}
 		}
 
@@ -71,6 +71,7 @@ namespace Lannodex.Tests
 				Assert.Contains("queue: -[42] g r | bubbles left 4", screens[screens.Length - 2]);
 				// The bomb lands by the yellows and clears two rings around it.
 				Assert.Equal(". . . . . . . r r g g", Game.Row(Game.LastScreen(output), 0));
+				Assert.Contains("mivilin animations: Super Idle", Game.LastScreen(output));
 			}
 		}
 
@@ -83,6 +84,8 @@ namespace Lannodex.Tests
 				Assert.Contains("m_objectiveText: 3 / 3", screen);
 				Assert.Contains("popup WinProgressPopup", screen);
 				Assert.Contains("text levelNumber: Level 1", screen);
+				Assert.Contains("text MissionBars/MainBarOne/MissionBar(Clone)/ProgressText: 3/5", screen);
+				Assert.Contains("meter MissionBars/MainBarOne/MissionBar(Clone)/Meter: 60%", screen);
 				var save = game.Save();
 				Assert.Equal(0, (int)save["highestLevelCompletedIndex"]);
 				Assert.Equal(1, (int)save["lastLevelCompleted"]);

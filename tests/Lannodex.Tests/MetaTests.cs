@@ -308,6 +308,19 @@ namespace Lannodex.Tests
 		}
 
 		[Fact]
+		public void TheLastLevelIsPlayedFromTheVillageAndNextAfterItGoesBackThere()
+		{
+			using (var game = Returning(s => s["highestLevelCompletedIndex"] = 4))
+			{
+				string[] screens = Screens(game.Run("Collection", "wait 3;click PlayButton;wait 4;screen;click playButton;wait 5;" +
+					Game.Shot("97 1111") + ";wait 12;click nextButton;wait 5;screen"));
+				Assert.Contains("text levelText: 6", screens[0]);
+				Assert.Contains("scene Collection", screens[1]);
+				Assert.Equal(5, (int)game.Save()["highestLevelCompletedIndex"]);
+			}
+		}
+
+		[Fact]
 		public void UnderThirteenTheTitleHasNoFacebookButton()
 		{
 			using (var game = new Game())

@@ -104,6 +104,8 @@ namespace Lannodex.Tests
 		[Theory]
 		[InlineData("rainbow pops wood, not the cat mat", "bbb", "b..yyyyy/...grpg/....-[5]-[6]-[8]", "5,3", "b..yyyyy/...g..g/......-[8]")]
 		[InlineData("racoon set off pops two diagonal lines up", "bbb", "bryrgrygyrg/gyrgyrgyrg/rgyrgyrgyrg/yrgyrgyrgy/gyrg.-[27]-[6]yrgy", "6,5", "bryrgrygyrg/gy..yr..rg/rgy..y..yrg/yrg....rgy/gyrg....rgy")]
+		[InlineData("a rainbow set off by a rainbow pops its neighbours' groups, and the next shot is taken", "rrr", "r-[6]-[6]ggy/.g", "0,1 9,3", ".....y....y")]
+		[InlineData("a rainbow set off by a racoon too", "rrr", "r-[6]-[27]ggy/.g", "0,1 9,3", "....gy....g")]
 		[InlineData("cat scratch set off pops its row and the one above", "bbb", "bryrgrygyrg/gyrgyrgyrg/rgyrgyrgyrg/yrgyrgyrgy/gyrg.-[28]-[6]yrgy", "6,5", "bryrgrygyrg/gyrgyrgyrg/rgyrgyrgyrg")]
 		public void BlockersAndShotKindsOnTheBoard(string rule, string start, string rows, string shots, string after)
 		{

@@ -246,7 +246,7 @@ namespace QuameVio.Lannodex
 			else if ( levelIndex == 0 &&  PlayerPrefs.GetInt("MIVILIN_MOVE_FTUE_KEY", 0) == 0 ) {
 				OnWinPopupCloseClicked();
 			}
-			else if ( levelIndex >= GameConstants.GetInt("MAX_LEVELS_ALLOWED_TO_PLAY") ) {
+			else if ( levelIndex + 1 >= GameConstants.GetInt("MAX_LEVELS_ALLOWED_TO_PLAY") ) {
 				
 				OnWinPopupCloseClicked();
 			}

@@ -235,7 +235,7 @@ namespace QuameVio.Lannodex
 				return;
 			}
 
-			if (m_playButtonHud.level >= GameConstants.GetInt("MAX_LEVELS_ALLOWED_TO_PLAY"))
+			if (m_playButtonHud.level > GameConstants.GetInt("MAX_LEVELS_ALLOWED_TO_PLAY"))
 			{
                 m_comingSoonPopup = m_popupService.GetPopup<ConfirmPopup>("ComingSoonPopup");
 				m_comingSoonPopup.ConfirmEvent += HandleConfirmComingSoonEvent;

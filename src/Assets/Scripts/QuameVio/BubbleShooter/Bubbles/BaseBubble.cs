@@ -210,10 +210,8 @@ namespace QuameVio.BubbleShooter
 
 		private IEnumerator SchedulePopRoutine(float delay, bool activate)
 		{
-			if (delay > 0f)
-			{
-				yield return new WaitForSeconds(delay);
-			}
+			// A zero delay still waits a frame, so that a bubble popped by another's rule pops after that rule is done.
+			yield return new WaitForSeconds(delay);
 
 			if (isPopped || isDropped)
 			{
