@@ -118,8 +118,9 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// Keeps the parameters the code sets and a current state named after the last trigger; plays no clips, but puts
-	/// named children where the state's animation ends when the animator's data holds that pose.
+	/// Keeps the parameters the code sets and a current state named after the last trigger (or "bool=True"); plays no
+	/// clips, but puts named children where the state's animation ends, and shows or hides the objects it ends with
+	/// shown or hidden, when the animator's data holds that pose.
 	/// </summary>
 	public class Animator : Behaviour
 	{
@@ -134,6 +135,8 @@ namespace UnityEngine
 		public AnimatorUpdateMode updateMode;
 		/// <summary>The pose each state's animation ends in: per state, the local positions of named children.</summary>
 		public Dictionary<string, Dictionary<string, Vector3>> poses;
+		/// <summary>The objects each state's animation ends with shown or hidden, by name ("" the animator's own).</summary>
+		public Dictionary<string, Dictionary<string, bool>> shown;
 		string state = "Entry";
 		float stateStart;
 
@@ -144,6 +147,8 @@ namespace UnityEngine
 			stateStart = Time.time;
 			if (poses != null && poses.TryGetValue(name, out var pose))
 				foreach (var child in pose) transform.Find(child.Key).localPosition = child.Value;
+			if (shown != null && shown.TryGetValue(name, out var objects))
+				foreach (var o in objects) (o.Key == "" ? transform : transform.Find(o.Key)).gameObject.SetActive(o.Value);
 		}
 
 		public void SetTrigger(string name) { parameters[name] = true; triggers.Add(name); Enter(name); }

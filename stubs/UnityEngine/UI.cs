@@ -147,7 +147,9 @@ namespace UnityEngine.EventSystems
 				var canvas = g.canvas;
 				if (!g.raycastTarget || !g.isActiveAndEnabled || canvas == null || !Reachable(g.transform)) continue;
 				var cam = canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
-				if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, screenPoint, cam)) continue;
+				// A canvas drawn over the screen lies, as Unity lays it out, centred on the screen, one unit a pixel.
+				Vector2 point = cam != null ? screenPoint : (Vector2)canvas.transform.TransformPoint(screenPoint - new Vector2(Screen.width, Screen.height) / 2f);
+				if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, point, cam)) continue;
 				var key = (canvas.sortingOrder, Order(g.transform));
 				if (best == null || Compare(key, bestKey) > 0) { best = g.gameObject; bestKey = key; }
 			}

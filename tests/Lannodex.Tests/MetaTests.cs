@@ -81,10 +81,14 @@ namespace Lannodex.Tests
 		{
 			using (var game = new Game())
 			{
-				string[] screens = Screens(game.Run("Collection", "wait 3;screen;key Space;wait 0.3;key Space;wait 0.3;key Space;wait 2;click m_unlockButton;wait 8;" +
-					"click PlacematNpc-PapaMivilin;wait 1;screen;click closeButton;wait 1;screen"));
+				// One tap on Papa (the mission giver, in the middle); the popup's dim takes the release and a click behind it.
+				string output = game.Run("Collection", "wait 3;screen;key Space;wait 0.3;key Space;wait 0.3;key Space;wait 2;click m_unlockButton;wait 8;" +
+					"tap 360 640;wait 1;screen;click PlayButton;click closeButton;wait 1;screen");
+				string[] screens = Screens(output);
 				Assert.Contains("Welcome to the village!", screens[0]);
 				Assert.Contains("popup NewMissionPopup", screens[1]);
+				Assert.DoesNotContain("MissionProgressPopup", output);
+				Assert.Contains("click: 'PlayButton' is behind an open popup", output);
 				Assert.Contains("m_firstItemProgress: 0 / 5", screens[1]);
 				Assert.Contains("popup PressPlayFTUE", screens[2]);
 				var save = game.Save();
@@ -102,12 +106,12 @@ namespace Lannodex.Tests
 		[Fact]
 		public void PlayWithoutHeartsOffersARefillThenStartsTheNextLevel()
 		{
-			using (var game = Returning(s => { s["hearts"] = 0; s["heartReplenishStartTime"] = DateTimeOffset.Now; s["highestLevelCompletedIndex"] = 0; }))
+			using (var game = Returning(s => { s["hearts"] = 0; s["heartReplenishStartTime"] = DateTimeOffset.Now; }))
 			{
 				string[] screens = Screens(game.Run("Collection", "wait 2;click PlayButton;wait 1;screen;click confirmButton;wait 1;click PlayButton;wait 4;screen"));
 				Assert.Contains("popup NoHeartsPopup", screens[0]);
 				Assert.Contains("scene LannodexGameplay", screens[1]);
-				Assert.Contains("text levelText: 2", screens[1]);
+				Assert.Contains("text levelText: 1", screens[1]);
 				Assert.Equal(10, (int)game.Save()["coins"]);
 			}
 		}
@@ -312,7 +316,7 @@ namespace Lannodex.Tests
 		{
 			using (var game = Returning(s => s["highestLevelCompletedIndex"] = 4))
 			{
-				string[] screens = Screens(game.Run("Collection", "wait 3;click PlayButton;wait 4;screen;click playButton;wait 5;" +
+				string[] screens = Screens(game.Run("Collection", "wait 3;click confirmButton;wait 1;click PlayButton;wait 4;screen;click playButton;wait 5;" +
 					Game.Shot("97 1111") + ";wait 12;click nextButton;wait 5;screen"));
 				Assert.Contains("text levelText: 6", screens[0]);
 				Assert.Contains("scene Collection", screens[1]);

@@ -190,7 +190,7 @@ namespace Lannodex.Tests
 				var p = JObject.Parse(File.ReadAllText(prefs));
 				p["CoinMine.lastMinedTime"] = DateTimeOffset.UtcNow.AddHours(-9).UtcTicks.ToString();
 				File.WriteAllText(prefs, p.ToString());
-				string output = game.Run("Collection", "wait 3;click m_collectAllButton;wait 1;screen");
+				string output = game.Run("Collection", "wait 3;click closeButton;wait 1;click m_collectAllButton;wait 1;screen");
 				Assert.Contains("CoinMineController mined 8 coins.", output);
 				int coins = (int)game.Save()["coins"];
 				Assert.InRange(coins, 108, 116);
