@@ -6,7 +6,8 @@ namespace Lannodex.Tests
 	public class GameplayTests
 	{
 		const string Play = "wait 1;click playButton;wait 4;screen";
-		// Level 4: four bubbles (blue, green, red, green) under "y y r r b b . r r g g" with a teal hanging below the blues.
+		// Level 4: four bubbles (blue, green, red, green) under "y y r r b b . r r g g" with a teal hanging below the blues,
+		// two flowers below the teal and one below the reds (three to collect).
 		static string Miss => Game.Shot("100 900");
 		// Level 4's four bubbles all missed, then time for the second-chance popup.
 		static string OutOfBubbles => string.Join(";", Enumerable.Repeat(Miss, 4)) + ";wait 6";
@@ -40,22 +41,22 @@ namespace Lannodex.Tests
 				string output = Run(game, 4, Game.Shot("20 500") + ";screen;" + Game.Shot("20 500") + ";screen");
 				string screen = output.Split("== screen")[^2];
 				Assert.Equal("y y r r b b . r r g g", Game.Row(screen, 0));
-				string[] row1 = Game.Row(screen, 1).Split(' ');
-				Assert.Equal("b", row1.Skip(6).Single(c => c != "."));
+				Assert.Equal(". . . . t . . -[2] . b .", Game.Row(screen, 1));
 				Assert.Contains("bubbles left 3", screen);
-				Assert.Equal(". . . . . . . . . g .", Game.Row(Game.LastScreen(output), 2));
+				Assert.Equal(". . . . -[2] -[2] . . . g .", Game.Row(Game.LastScreen(output), 2));
 				Assert.Contains("the first on screen at 360 181; the launcher at 360 181", Game.LastScreen(output));
 			}
 		}
 
 		[Fact]
-		public void MatchPopsThreeDropsWhatHangsAndFillsTheSuperMeter()
+		public void MatchPopsThreeDropsWhatHangsCollectsItsItemsAndFillsTheSuperMeter()
 		{
 			using (var game = new Game())
 			{
 				string screen = Game.LastScreen(Run(game, 4, Game.Shot("425 1168") + ";screen"));
 				Assert.Equal("y y r r . . . r r g g", Game.Row(screen, 0));
-				Assert.Equal("", Game.Row(screen, 1));
+				Assert.Equal(". . . . . . . -[2] . . .", Game.Row(screen, 1));
+				Assert.Contains("m_objectiveText: 2 / 3", screen);
 				Assert.Contains("meter SuperMeter/Meter: 100%", screen);
 				Assert.Contains("queue: g r", screen);
 			}
@@ -71,7 +72,7 @@ namespace Lannodex.Tests
 				Assert.Contains("queue: -[42] g r | bubbles left 4", screens[screens.Length - 2]);
 				// The bomb lands by the yellows and clears two rings around it.
 				Assert.Equal(". . . . . . . r r g g", Game.Row(Game.LastScreen(output), 0));
-				Assert.Contains("mivilin animations: Super Idle", Game.LastScreen(output));
+				Assert.Matches("mivilin animations: .*Super Idle", Game.LastScreen(output));
 			}
 		}
 

@@ -140,6 +140,7 @@ namespace Lannodex.Tests
 				Assert.Contains("m_mivilinBubbleText: Hefty Mivilin", screens[0]);
 				Assert.Contains("popup MissionCompletePopup", screens[1]);
 				Assert.Contains("Brainy wandered off", screens[2]);
+				Assert.Contains("m_firstItemProgress: 0 / 3", screens[2]);
 				var save = game.Save();
 				Assert.Equal(new[] { "PapaMivilin", "Smurfette", "HeftyMivilin" }, Npcs(save));
 				Assert.Equal("BrainyMission", (string)save["currentMissionId"]);
@@ -262,9 +263,11 @@ namespace Lannodex.Tests
 			{
 				string playerId = (string)game.Save()["playerId"];
 				Record(game, playerId, "", 1);
-				game.Run("Collection", "wait 2");
+				// Level 2 won on another device: Hefty's mission goes on (his level is the third), no mivilin is won.
+				Assert.DoesNotContain("MivilinUnlockPopup", game.Run("Collection", "wait 3;screen"));
 				var save = game.Save();
 				Assert.Equal(1, (int)save["highestLevelCompletedIndex"]);
+				Assert.Null((string)save["missionNpcNotYetAwarded"]);
 				Assert.Equal(150, (int)save["coins"]);
 				var record = JObject.Parse(File.ReadAllText(Path.Combine(game.data, "cloudsave/players", playerId + ".json")));
 				Assert.Equal(150, (int)record["playerdata"]["coins"]);

@@ -224,7 +224,7 @@ namespace QuameVio.Lannodex
 				MissionInfo mission = m_missionDatabase.GetMissionInfoBasedOnPlayerLevel(playerData.highestLevelCompletedIndex);
 				if (mission != null)
 				{
-					playerData.missionNpcNotYetAwarded = mission.unlocksMivilinId;
+					playerData.missionNpcNotYetAwarded = null;
 				}
 				
 
