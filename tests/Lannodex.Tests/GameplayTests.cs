@@ -77,11 +77,12 @@ namespace Lannodex.Tests
 		}
 
 		[Fact]
-		public void WinningShowsTheWinPopupAndSavesProgress()
+		public void WinningShowsTheWinPopupSavesProgressAndTellsAnalytics()
 		{
 			using (var game = new Game())
 			{
-				string screen = Game.LastScreen(Run(game, 1, Game.Shot("425 940") + ";wait 12;screen"));
+				string output = Run(game, 1, Game.Shot("425 940") + ";wait 12;screen"), screen = Game.LastScreen(output);
+				Assert.Matches(@"Schema: levelComplete\s+bubblesRemaining : 29\s+bubblesUsed : 1(.|\n)*levelOutcome : WON", output);
 				Assert.Contains("m_objectiveText: 3 / 3", screen);
 				Assert.Contains("popup WinProgressPopup", screen);
 				Assert.Contains("text levelNumber: Level 1", screen);

@@ -117,6 +117,18 @@ namespace Lannodex.Tests
 		}
 
 		[Fact]
+		public void UnlimitedHeartsLetAPlayerWithNoHeartsPlay()
+		{
+			using (var game = Returning(s => { s["hearts"] = 0; s["heartReplenishStartTime"] = DateTimeOffset.Now; s["unlimitedHeartEndTime"] = DateTimeOffset.Now.AddHours(2); }))
+			{
+				string[] screens = Screens(game.Run("Collection", "wait 2;screen;click PlayButton;wait 4;screen"));
+				Assert.Contains("HeartCountText: ∞", screens[0]);
+				Assert.Contains("scene LannodexGameplay", screens[1]);
+				Assert.Equal(0, (int)game.Save()["hearts"]);
+			}
+		}
+
+		[Fact]
 		public void AWonLevelComesBackToTheMissionProgressFromTheTitle()
 		{
 			using (var game = Returning())
@@ -217,12 +229,14 @@ namespace Lannodex.Tests
 		{
 			using (var game = Returning(s => { s["hearts"] = 3; s["heartReplenishStartTime"] = DateTimeOffset.Now; }))
 			{
-				Write(game, "facebook.json", Facebook.Replace("]}", "],'apprequests':[{'id':'5_1000000001','from':{'id':'2001','name':'Ann Smith'},'to':{'id':'1000000001'},'message':'A life','data':'SentLife'}]}"));
+				Write(game, "facebook.json", Facebook.Replace("]}", "],'apprequests':[{'id':'6_1000000001','from':{'id':'2002','name':'Bob Jones'},'to':{'id':'1000000001'},'message':'A life?','data':'RequestLife'}," +
+					"{'id':'5_1000000001','from':{'id':'2001','name':'Ann Smith'},'to':{'id':'1000000001'},'message':'A life','data':'SentLife'}]}"));
 				string[] screens = Screens(game.Run("Collection", "wait 2;click MailboxButton;wait 1;screen;click AcceptButton;wait 1;screen"));
 				Assert.Contains("Ann Smith gave you a heart!", screens[0]);
+				Assert.Contains("Bob Jones asks you for a heart.", screens[0]);
 				Assert.Contains("HeartCountText: 4", screens[1]);
 				var requests = JObject.Parse(File.ReadAllText(Path.Combine(game.data, "facebook.json")))["apprequests"];
-				Assert.Equal("2001", (string)requests.Single()["to"]["id"]);
+				Assert.Equal("2001", (string)requests.Single(r => (string)r["from"]["id"] == "1000000001")["to"]["id"]);
 			}
 		}
 
@@ -315,14 +329,15 @@ namespace Lannodex.Tests
 		}
 
 		[Fact]
-		public void TheLastLevelIsPlayedFromTheVillageAndNextAfterItGoesBackThere()
+		public void TheLastLevelIsPlayedFromTheVillageAfterItsBoosterIsShownAndNextAfterItGoesBackThere()
 		{
 			using (var game = Returning(s => s["highestLevelCompletedIndex"] = 4))
 			{
-				string[] screens = Screens(game.Run("Collection", "wait 3;click confirmButton;wait 1;click PlayButton;wait 4;screen;click playButton;wait 5;" +
+				string[] screens = Screens(game.Run("Collection", "wait 3;screen;click confirmButton;wait 1;click PlayButton;wait 4;screen;click playButton;wait 5;" +
 					Game.Shot("97 1111") + ";wait 12;click nextButton;wait 5;screen"));
-				Assert.Contains("text levelText: 6", screens[0]);
-				Assert.Contains("scene Collection", screens[1]);
+				Assert.Contains("text m_boosterText: Queue Extend", screens[0]);
+				Assert.Contains("text levelText: 6", screens[1]);
+				Assert.Contains("scene Collection", screens[2]);
 				Assert.Equal(5, (int)game.Save()["highestLevelCompletedIndex"]);
 			}
 		}

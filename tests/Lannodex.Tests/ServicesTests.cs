@@ -99,22 +99,55 @@ namespace Lannodex.Tests
 			}
 		}
 
+		/// <summary>
+		/// Signed in to Facebook from the collection on (the game starts FbService before any level), with Ann and Bob as
+		/// friends, whose cloud records are at these levels.
+		/// </summary>
+		static Game WithFriends(int annLevel, int bobLevel)
+		{
+			var game = Returning();
+			File.WriteAllText(Path.Combine(game.data, "facebook.json"), "{\"session\": {\"user\": {\"id\": \"1000000001\", \"name\": \"Test User\"}}, " +
+				"\"friends\": [{\"id\": \"2001\", \"name\": \"Ann Smith\"}, {\"id\": \"2002\", \"name\": \"Bob Jones\"}]}");
+			string players = Directory.CreateDirectory(Path.Combine(game.data, "cloudsave", "players")).FullName;
+			foreach (var (id, fb, level) in new[] { ("ann", "2001", annLevel), ("bob", "2002", bobLevel) })
+				File.WriteAllText(Path.Combine(players, id + ".json"), "{\"time\": \"1700000000\", \"playerid\": \"" + id + "\", \"facebookId\": \"" + fb +
+					"\", \"playerdata\": {\"highestLevelCompletedIndex\": " + level + ", \"swrveIds\": [\"android:" + id + "-phone\"]}}");
+			return game;
+		}
+
 		[Fact]
 		public void WinningPushesToTheFriendsJustPassed()
 		{
-			// Signed in to Facebook from the collection on (the game starts FbService before any level), Ann is at level 1 and Bob
-			// at level 5 when the player wins level 1.
-			using (var game = Returning())
+			// Ann is at level 1 and Bob at level 5 when the player wins level 1.
+			using (var game = WithFriends(-1, 3))
 			{
-				File.WriteAllText(Path.Combine(game.data, "facebook.json"), "{\"session\": {\"user\": {\"id\": \"1000000001\", \"name\": \"Test User\"}}, " +
-					"\"friends\": [{\"id\": \"2001\", \"name\": \"Ann Smith\"}, {\"id\": \"2002\", \"name\": \"Bob Jones\"}]}");
-				string players = Directory.CreateDirectory(Path.Combine(game.data, "cloudsave", "players")).FullName;
-				foreach (var (id, fb, level) in new[] { ("ann", "2001", -1), ("bob", "2002", 3) })
-					File.WriteAllText(Path.Combine(players, id + ".json"), "{\"time\": \"1700000000\", \"playerid\": \"" + id + "\", \"facebookId\": \"" + fb +
-						"\", \"playerdata\": {\"highestLevelCompletedIndex\": " + level + ", \"swrveIds\": [\"android:" + id + "-phone\"]}}");
 				string output = game.Run("Collection", "wait 3;click PlayButton;wait 6;click playButton;wait 4;" + Game.Shot("425 940") + ";wait 12");
 				Assert.Contains("Push sent to ann-phone: Test just passed you on level 1! Can you catch up?", output);
 				Assert.DoesNotContain("bob-phone", output);
+			}
+		}
+
+		[Fact]
+		public void AMivilinUnlockedIsPushedToFriendsByName()
+		{
+			using (var game = WithFriends(1, 1))
+			{
+				game.EditSave(s => { s["highestLevelCompletedIndex"] = 2; s["lastLevelCompleted"] = 3; s["missionNpcNotYetAwarded"] = "HeftyMivilin"; s["currentMissionId"] = "HeftyMission"; });
+				Assert.Contains("Push sent to ann-phone: Test just found Hefty Mivilin!", game.Run("Collection", "wait 3;click m_unlockButton;wait 8"));
+			}
+		}
+
+		[Fact]
+		public void LivesSentToTheFriendsChosenGoAsRequestsAndPushes()
+		{
+			using (var game = WithFriends(1, 1))
+			{
+				string output = game.Run("Collection", "wait 2;click MailboxButton;wait 1;click SendAllButton;wait 1;screen;click SelectAllToggle;click SendLivesButton;wait 3");
+				Assert.Contains("SendLivesItem(Clone)/PlayerName: Bob", Game.LastScreen(output));
+				Assert.Contains("Push sent to ann-phone: Test sent you a heart!", output);
+				Assert.Contains("Push sent to bob-phone: Test sent you a heart!", output);
+				var requests = JObject.Parse(File.ReadAllText(Path.Combine(game.data, "facebook.json")))["apprequests"];
+				Assert.Equal(new[] { "2001", "2002" }, requests.Where(r => (string)r["data"] == "SentLife").Select(r => (string)r["to"]["id"]));
 			}
 		}
 

@@ -90,8 +90,8 @@ namespace QuameVio.Lannodex
             mailItem.mailType = mailData.mailType;
             mailItem.profilePic = mailData.profilePic;
             mailItem.friendUserId = mailData.friendUserId;
-            mailItem.friendName = mailData.friendName;
             mailItem.mailMessageType = mailData.mailMessageType;
+            mailItem.friendName = mailData.friendName;
         }
 
         private void CreateMailItems(MailData[] mails)

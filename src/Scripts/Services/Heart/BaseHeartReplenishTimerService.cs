@@ -4,7 +4,7 @@ using UnityEngine;
 namespace QuameVio.BubbleShooter {
 	/// <summary>
 	/// Hearts kept in the player's data: a heart comes back each regeneration time up to the maximum, extra hearts
-	/// go beyond it, and unlimited hearts make losing one free until they run out.
+	/// go beyond it, and unlimited hearts make losing one free (and count as full hearts) until they run out.
 	/// </summary>
 	public abstract class BaseHeartReplenishTimerService<T> : MonoBehaviour, IHeartService where T : class, IPlayerData, IHeart {
 		public event Action<int> HeartCountChanged;
@@ -31,7 +31,8 @@ namespace QuameVio.BubbleShooter {
 		public int heartsRemaining {
 			get {
 				Replenish();
-				return playerData.hearts + playerData.extraHearts;
+				int hearts = playerData.hearts + playerData.extraHearts;
+				return unlimitedHeartsActive ? Mathf.Max(m_maxHearts, hearts) : hearts;
 			}
 		}
 
