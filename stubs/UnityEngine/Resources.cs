@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Resources and UnityEngine.SceneManagement. Resources are read from the Resources
-// folder beside the program (src/Resources, copied at build): TextAsset from .json/.txt/.bytes; a ScriptableObject
+// Stand-in for UnityEngine.Resources and UnityEngine.SceneManagement. Resources are read from the game's Resources
+// folder, Lannodex/Resources under Application.dataPath (src/Resources, copied there at build): TextAsset from .json/.txt/.bytes; a ScriptableObject
 // or a component filled from <path>.json; a prefab GameObject from a JSON prefab ({"components": [...],
 // "children": [...]}); art and sound are blank named placeholders. Scenes are registered by name by the start.
 using System;
@@ -18,8 +18,8 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
-		/// <summary>The folder the resources are read from.</summary>
-		public static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
+		/// <summary>The folder the resources are read from: Assets/Lannodex/Resources in the Unity project.</summary>
+		public static string root = Path.Combine(Application.dataPath, "Lannodex", "Resources");
 
 		static string FindFile(string path, params string[] extensions)
 		{

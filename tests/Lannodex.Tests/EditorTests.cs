@@ -10,7 +10,7 @@ namespace Lannodex.Tests
 	{
 		// The editor's board as `screen` shows it (the board is not scrolled).
 		const string Board = "cell (0,0) on screen at 31.8 1168.4; a column is 65.6 px, two rows are -113.7 px";
-		static readonly string levels = Path.Combine(AppContext.BaseDirectory, "Resources", "LevelData");
+		static readonly string levels = Path.Combine(AppContext.BaseDirectory, "Lannodex", "Resources", "LevelData");
 
 		static string Run(Game game, string commands) => game.Run("LannodexLevelEditor", "wait 0.5;" + commands + ";screen");
 		static string Tap(int col, int row) => "tap " + Game.Cell(Board, col, row);

@@ -57,12 +57,12 @@ namespace Lannodex.Tests
 		}
 
 		/// <summary>
-		/// Puts a level of the test's own into the program's level folder (Resources/LevelData/Test/NAME), to be played
+		/// Puts a level of the test's own into the program's level folder (Lannodex/Resources/LevelData/Test/NAME), to be played
 		/// with the options "--testing", "Test/NAME" (the test game, as the level editor's Test does).
 		/// </summary>
 		public static void PutTestLevel(string name, string json)
 		{
-			string folder = Path.Combine(AppContext.BaseDirectory, "Resources", "LevelData", "Test");
+			string folder = Path.Combine(AppContext.BaseDirectory, "Lannodex", "Resources", "LevelData", "Test");
 			Directory.CreateDirectory(folder);
 			File.WriteAllText(Path.Combine(folder, name + ".json"), json);
 		}

@@ -95,6 +95,25 @@ namespace Lannodex.Tests
 		}
 
 		[Fact]
+		public void EndlessPlaylistLevelIsClearedWithoutTutorialAndNextGoesBack()
+		{
+			using (var game = new Game())
+			{
+				// Endless level 1: "b b . . . . . . . r r", a blue then a red in the queue.
+				string output = game.Run("LannodexGameplay", "wait 1;screen;" + Play + ";" + Game.Shot("163 1168") + ";" + Game.Shot("557 1168") + ";wait 12;screen;click nextButton;wait 5;screen", "--endless", "1");
+				string[] screens = output.Split("== screen");
+				Assert.Contains("text m_gameModeTitleText: Clear the Bubbles", screens[1]);
+				Assert.Equal("b b . . . . . . . r r", Game.Row(screens[2], 0));
+				Assert.Contains("popup WinProgressPopup", screens[3]);
+				Assert.Contains("scene Collection", screens[4]);
+				Assert.DoesNotContain("FtueOnePanelPopup", output);
+				output = game.Run("LannodexGameplay", "wait 1;screen", "--endless", "99");
+				Assert.Contains("not available in endless levels playlist", output);
+				Assert.DoesNotContain("LevelInfoPopup", Game.LastScreen(output));
+			}
+		}
+
+		[Fact]
 		public void OutOfBubblesOffersASecondChanceThenLosingCostsAHeart()
 		{
 			using (var game = new Game())

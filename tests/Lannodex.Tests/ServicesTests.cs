@@ -36,7 +36,7 @@ namespace Lannodex.Tests
 
 		/// <summary>Level 1 as shipped, with a change, encrypted as the CDN serves levels.</summary>
 		static string Level1(string from, string to) =>
-			StringEncryption.Encrypt(StringEncryption.Decrypt(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "LevelData", "level_1.txt"))).Replace(from, to));
+			StringEncryption.Encrypt(StringEncryption.Decrypt(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Lannodex", "Resources", "LevelData", "level_1.txt"))).Replace(from, to));
 
 		[Fact]
 		public void DeeplinkGrantsItsCoinsOnce()

@@ -142,7 +142,7 @@ namespace QuameVio.BubbleShooter.LevelEditor
         /// <summary>The folder level files are saved to: the same folder of Resources that they are loaded from.</summary>
         protected virtual string levelDataDirectoryPath
         {
-            get { return Path.Combine(Path.Combine(Application.dataPath, "Resources"), resourcesLoadPath); }
+            get { return Path.Combine(Path.Combine(Application.dataPath, "Lannodex/Resources"), resourcesLoadPath); }
         }
 
         #endregion
