@@ -81,6 +81,8 @@ namespace Lannodex.Tests
 		{
 			using (var game = new Game())
 			{
+				// A player of 13 or more, who sees the HUD's Facebook button.
+				Write(game, "playerprefs.json", "{'AgeGateKey':30}");
 				// One tap on Papa (the mission giver, in the middle); the popup's dim takes the release and a click behind it.
 				string output = game.Run("Collection", "wait 3;screen;key Space;wait 0.3;key Space;wait 0.3;key Space;wait 2;click m_unlockButton;wait 8;" +
 					"tap 360 640;wait 1;screen;click PlayButton;click closeButton;wait 1;screen");
@@ -157,6 +159,13 @@ namespace Lannodex.Tests
 				Assert.Equal(new[] { "PapaMivilin", "Smurfette", "HeftyMivilin" }, Npcs(save));
 				Assert.Equal("BrainyMission", (string)save["currentMissionId"]);
 				Assert.Null((string)save["missionNpcNotYetAwarded"]);
+				// Past level 5, Brainy's level (the sixth) is won: Brainy is rescued, says his lines and joins the placemat.
+				game.EditSave(s => { s["highestLevelCompletedIndex"] = 4; s["lastLevelCompleted"] = 5; });
+				screens = Screens(game.Run("Collection", "wait 3;click confirmButton;wait 1;click PlayButton;wait 4;click playButton;wait 8;" + Game.Shot("97 1111") +
+					";wait 12;click nextButton;wait 5;click m_unlockButton;wait 8;screen;key Space;wait 0.3;key Space;wait 1;screen;click closeButton;wait 3"));
+				Assert.Contains("m_rightCharacterNameText: Brainy Mivilin", screens[0]);
+				Assert.Contains("popup MissionCompletePopup", screens[1]);
+				Assert.Equal(new[] { "PapaMivilin", "Smurfette", "HeftyMivilin", "BrainyMivilin" }, Npcs(game.Save()));
 			}
 		}
 
