@@ -52,8 +52,8 @@ namespace Lannodex.Host
 
 		/// <summary>
 		/// Clicks the active object of that name (or path end, "Popup/Button"), on an open popup first, the last opened
-		/// first, as a touch on the screen would reach the object in front: an object of a canvas drawn under the popups'
-		/// dim (which the PopupService keeps first under its attach point, behind the popups) is not reached while it shows.
+		/// first, as a touch on the screen would reach the object in front: while the popups' dim shows (the PopupService
+		/// keeps it first under its attach point, behind the popups), only the popups and canvases drawn over it are reached.
 		/// </summary>
 		public bool Click(string name)
 		{
@@ -68,7 +68,7 @@ namespace Lannodex.Host
 			var popups = UnityEngine.Object.FindObjectOfType<QuameVio.BubbleShooter.PopupService>()?.attachPoint;
 			var dim = popups != null && popups.childCount > 0 ? popups.GetChild(0).GetComponent<Canvas>() : null;
 			var canvas = target.GetComponentInParent<Canvas>();
-			if (dim != null && dim.gameObject.activeInHierarchy && canvas != null && canvas.sortingOrder < dim.sortingOrder && !target.transform.IsChildOf(popups))
+			if (dim != null && dim.gameObject.activeInHierarchy && !(canvas != null && canvas.sortingOrder > dim.sortingOrder) && !target.transform.IsChildOf(popups))
 			{
 				output.WriteLine("click: '" + name + "' is behind an open popup");
 				return false;

@@ -16,8 +16,8 @@ namespace Lannodex.Tests
 		static string Tap(int col, int row) => "tap " + Game.Cell(Board, col, row);
 		/// <summary>Picks a paintable of the palette and paints those cells.</summary>
 		static string Paint(string paintable, params (int col, int row)[] cells) => "click " + paintable + string.Concat(cells.Select(c => ";" + Tap(c.col, c.row)));
-		/// <summary>Clicks an input field, types digits or lower-case letters and presses return.</summary>
-		static string Type(string field, string text) => "click " + field + string.Concat(text.Select(c => ";key " + (char.IsDigit(c) ? "Alpha" + c : c.ToString()))) + ";key Return";
+		/// <summary>Clicks an input field, types digits, lower-case letters or underscores and presses return.</summary>
+		static string Type(string field, string text) => "click " + field + string.Concat(text.Select(c => ";key " + (char.IsDigit(c) ? "Alpha" + c : c == '_' ? "Underscore" : c.ToString()))) + ";key Return";
 		/// <summary>A level file the editor saved (encrypted), as JSON.</summary>
 		static JObject Saved(string name) => JObject.Parse(StringEncryption.Decrypt(File.ReadAllText(Path.Combine(levels, name + ".json"))));
 
@@ -88,10 +88,10 @@ namespace Lannodex.Tests
 		{
 			using (var game = new Game())
 			{
-				Run(game, Paint("RedBubble", (0, 0), (1, 0)) + ";" + Paint("CoverBubble", (0, 0)) + ";" + Type("BubbleCount", "12") + ";" + Type("FileName", "3002") + ";click SaveButton");
-				Assert.DoesNotContain("{", File.ReadAllText(Path.Combine(levels, "3002.json")));
-				Assert.Equal(3, Saved("3002")["bubbles"].Count());
-				string screen = Game.LastScreen(Run(game, Type("FileName", "3002") + ";click LoadButton"));
+				Run(game, Paint("RedBubble", (0, 0), (1, 0)) + ";" + Paint("CoverBubble", (0, 0)) + ";" + Type("BubbleCount", "12") + ";" + Type("FileName", "level_3002") + ";click SaveButton");
+				Assert.DoesNotContain("{", File.ReadAllText(Path.Combine(levels, "level_3002.json")));
+				Assert.Equal(3, Saved("level_3002")["bubbles"].Count());
+				string screen = Game.LastScreen(Run(game, Type("FileName", "level_3002") + ";click LoadButton"));
 				Assert.Equal("-[12] r . . . . . . . . .", Game.Row(screen, 0));
 				Assert.Contains("text UI/BubbleCount/Text: 12", screen);
 			}

@@ -211,11 +211,12 @@ namespace Lannodex.Tests
 		{
 			using (var game = new Game())
 			{
-				string output = Run(game, 1, "key Escape;wait 1;screen;" + Game.Shot("425 940") + ";screen;wait 12");
+				string output = Run(game, 1, "key Escape;click pauseButton;wait 1;screen;" + Game.Shot("425 940") + ";screen;wait 12");
 				string[] screens = output.Split("== screen");
 				Assert.Contains("popup FtueOnePanelPopup", screens[screens.Length - 2]);
 				Assert.Contains("text Text: Drag to aim", screens[screens.Length - 2]);
 				Assert.DoesNotContain("PausePopup", screens[screens.Length - 2]);
+				Assert.Contains("click: 'pauseButton' is behind an open popup", output);
 				Assert.DoesNotContain("FtueOnePanelPopup", screens[screens.Length - 1]);
 				Assert.DoesNotContain("FtueOnePanelPopup", Game.LastScreen(Run(game, 1, "")));
 			}

@@ -214,16 +214,17 @@ namespace Lannodex.Tests
 		[Fact]
 		public void CoinMineMinesWhileAwayAndNotificationsAreScheduled()
 		{
-			// Past every mission, so the collection flow reaches the coin mine; last mined 9 hours ago (two coins
-			// a mivilin); two hearts short.
-			using (var game = Returning(s => { s["highestLevelCompletedIndex"] = 5; s["missionNpcNotYetAwarded"] = null; s["hearts"] = 3; s["heartReplenishStartTime"] = DateTimeOffset.UtcNow; }))
+			// Past every mission and the play button's tutorial, so the collection flow reaches the coin mine; last mined
+			// 9 hours ago (two coins a mivilin); two hearts short.
+			using (var game = Returning(s => { s["highestLevelCompletedIndex"] = 5; s["missionNpcNotYetAwarded"] = null; s["hearts"] = 3; s["heartReplenishStartTime"] = DateTimeOffset.UtcNow;
+				((JArray)s["completedFtues"]).Add("lannodex_initial_ftue_play_button"); }))
 			{
 				Directory.Delete(Path.Combine(game.data, "cloudsave", "players"), true);
 				string prefs = Path.Combine(game.data, "playerprefs.json");
 				var p = JObject.Parse(File.ReadAllText(prefs));
 				p["CoinMine.lastMinedTime"] = DateTimeOffset.UtcNow.AddHours(-9).UtcTicks.ToString();
 				File.WriteAllText(prefs, p.ToString());
-				string output = game.Run("Collection", "wait 3;click closeButton;wait 1;click m_collectAllButton;wait 1;screen");
+				string output = game.Run("Collection", "wait 3;click m_collectAllButton;wait 1;screen");
 				Assert.Contains("CoinMineController mined 8 coins.", output);
 				int coins = (int)game.Save()["coins"];
 				Assert.InRange(coins, 108, 116);
