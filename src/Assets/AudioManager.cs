@@ -388,7 +388,7 @@ public class AudioManager : MonoBehaviour
 
 		if (!bgmTransitioningIn && activeBgm)
 		{
-			float targetVolume = volume * bgmVolume * (!stingPlaying ? 1 : stingVolumeMultiplier); 
+			float targetVolume = bgmVolume * (!stingPlaying ? 1 : stingVolumeMultiplier); 
 			activeBgm.volume = targetVolume;
 		}
 	}
@@ -466,6 +466,8 @@ public class AudioManager : MonoBehaviour
 
 	private IEnumerator StopBackgroundMusic(AudioSource audioSource)
 	{
+		if (!audioSource.isPlaying) yield break;
+
 		float fadeDuration = 1;
 		float speed = audioSource.volume / fadeDuration;
 
@@ -533,7 +535,8 @@ public class AudioManager : MonoBehaviour
 			int id = keyValuePairs.Key;
 			AudioSource source = keyValuePairs.Value;
 
-			AudioClipConfiguration config = audioClipConfigurations[source.clip];
+			AudioClipConfiguration config;
+			if (!audioClipConfigurations.TryGetValue(source.clip, out config)) continue;
 			int channel = config.channel;
 			float channelVolumeMultiplier = (channelVolumes == null || !channelVolumes.ContainsKey(channel)) ? 1 : channelVolumes[channel];
 
