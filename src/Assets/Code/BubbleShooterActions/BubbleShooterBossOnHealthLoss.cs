@@ -87,7 +87,8 @@ namespace QuameVio.Lannodex
                 if (bubbleShooter as BossBubbleShooter != null)
                     ((BossBubbleShooter) bubbleShooter).RaiseBossCounterEvent();
 
-                m_bossAnimationController.RaiseBubbles();
+                if (m_bossAnimationController)
+                    m_bossAnimationController.RaiseBubbles();
             }
 
             m_bubblesAnimating = 0;
