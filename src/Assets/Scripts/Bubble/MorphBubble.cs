@@ -74,8 +74,11 @@ namespace QuameVio.BubbleShooter
         public override void OnSpawn()
         {
             SetArt(artPrefab, artPlacement);
+            colorSequence = null;
+            TestSetColoredBubbles();
             currentColorIndex = 0;
             turnCount = 0;
+            lastUpdated = -1;
             base.OnSpawn();
         }
         
