@@ -21,8 +21,7 @@ namespace QuameVio.BubbleShooter
 
         const int LAYER = 1;
 
-        private int turnCount = 0;
-        private static int lastUpdated = -1; // real turn number
+        private static int lastUpdated = -1; // frame of the last shared update
         private static Board cachedBoard;
         private static Dictionary<int, MovingSteelBubble> cachedMovingSteelBubbles;
 
@@ -120,11 +119,10 @@ namespace QuameVio.BubbleShooter
 
         public void OnTurnEnd()
         {
-            turnCount++;
-            if(turnCount != lastUpdated)
+            if(Time.frameCount != lastUpdated)
             {
                 MovingSteelBubble.UpdateAllMovingSteelBubble(board);
-                lastUpdated = turnCount;
+                lastUpdated = Time.frameCount;
             }
         }
 
