@@ -73,7 +73,7 @@ public class CollectionNpcAnimationLoader
 		{
 			yield return coroutineRunner.StartCoroutine(LoadAnimDatabaseRoutine());
 		}
-		while (animDatabase == null)
+		while (animDatabase == null && !reportedTimeout)
 		{
 			if (!reportedTimeout)
 			{
