@@ -23,6 +23,9 @@ namespace QuameVio.Lannodex {
                 (string.IsNullOrEmpty(justCompletedMission.unlocksMivilinId) == false) &&
                 (justCompletedMission.mivilinUnlockLevelNumber == m_saveService.playerData.lastLevelCompleted);
             
+            if (justCompletedMission == null) {
+                return false;
+            }
             LogIt.Log("mivilinJustUnlocked is " + mivilinJustUnlocked + ". currentMission: " + justCompletedMission + ", unlocksMivilinId: " + justCompletedMission.unlocksMivilinId + ", mivilinUnlockLevelNumber: " + justCompletedMission.mivilinUnlockLevelNumber + ", lastLevelCompleted: " + m_saveService.playerData.lastLevelCompleted);
             if (mivilinJustUnlocked) {
                 // You don't want to show this popup if the item was a freebie encounter.
