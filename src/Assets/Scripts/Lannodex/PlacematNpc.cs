@@ -185,6 +185,18 @@ namespace QuameVio.Lannodex
 
 		int m_frameReleasedDrag;
 
+		Coroutine m_resizeRoutine;
+		Coroutine m_blobResizeRoutine;
+		Coroutine m_animResizeRoutine;
+
+		private void StopResizeRoutines()
+		{
+			foreach (Coroutine routine in new[] { m_resizeRoutine, m_blobResizeRoutine, m_animResizeRoutine })
+			{
+				if (routine != null) { StopCoroutine(routine); }
+			}
+		}
+
 		#region Interfaces
 		public void OnDrag (PointerEventData eventData)
 		{
@@ -197,9 +209,12 @@ namespace QuameVio.Lannodex
 			{
 				return;
 			}
-			isDragging = true;
-			StopAllCoroutines();
-			StartCoroutine(GrowRoutine());
+			if (!isDragging)
+			{
+				isDragging = true;
+				StopResizeRoutines();
+				m_resizeRoutine = StartCoroutine(GrowRoutine());
+			}
 			Canvas parentCanvas = m_animController.clickTarget.canvas;
 			Vector2 viewportPosition = (Vector2)parentCanvas.worldCamera.ScreenToViewportPoint(eventData.position) + m_viewportOffset;
 			viewportPosition = ClampViewportPosition(viewportPosition);
@@ -272,12 +287,16 @@ namespace QuameVio.Lannodex
 				m_frameReleasedDrag = Time.frameCount;
 			}
 			isDragging = false;
-			StopAllCoroutines();
-			StartCoroutine(ShrinkRoutine());
+			StopResizeRoutines();
+			m_resizeRoutine = StartCoroutine(ShrinkRoutine());
 		}
 		public void OnBeginDrag (PointerEventData eventData)
 		{
 			if(!pickUpEnabled)
+			{
+				return;
+			}
+			if(m_animController==null || m_animController.clickTarget == null || m_animController.clickTarget.canvas == null)
 			{
 				return;
 			}
@@ -312,8 +331,9 @@ namespace QuameVio.Lannodex
 			Vector3 targetScale = 1.5f*m_originalAnimScale;
 			Vector3 blobTargetScale = Vector3.zero;
 
-			StartCoroutine(ScaleRoutine(m_blobShadow, blobTargetScale, 0.33f));
-			yield return StartCoroutine(ScaleRoutine(m_animParent, targetScale, 0.33f));
+			m_blobResizeRoutine = StartCoroutine(ScaleRoutine(m_blobShadow, blobTargetScale, 0.33f));
+			m_animResizeRoutine = StartCoroutine(ScaleRoutine(m_animParent, targetScale, 0.33f));
+			yield return m_animResizeRoutine;
 		}
 
 		private IEnumerator ShrinkRoutine()
@@ -325,8 +345,9 @@ namespace QuameVio.Lannodex
 			Vector3 targetScale = m_originalAnimScale;
 			Vector3 blobTargetScale = m_originalBlobScale;
 			
-			StartCoroutine(ScaleRoutine(m_blobShadow, blobTargetScale, 0.25f));
-			yield return StartCoroutine(ScaleRoutine(m_animParent, targetScale, 0.25f));
+			m_blobResizeRoutine = StartCoroutine(ScaleRoutine(m_blobShadow, blobTargetScale, 0.25f));
+			m_animResizeRoutine = StartCoroutine(ScaleRoutine(m_animParent, targetScale, 0.25f));
+			yield return m_animResizeRoutine;
 			AnnouncePositionChanged();
 			AnnounceDropped();
 		}
