@@ -192,7 +192,7 @@ public class LannodexDynamoDB : MonoBehaviour {
 				request.Dispose();
 				callback(false, false, true, null);
 			} else {
-				loadedPlayerData.facebookId = idToLoad;
+				if (isFacebookId) loadedPlayerData.facebookId = idToLoad;
 				callback(true, false, false, loadedPlayerData);
 				request.Dispose();
 				yield break;
@@ -228,6 +228,13 @@ public class LannodexDynamoDB : MonoBehaviour {
 		
 		WWW request = new WWW (getPlayerGiftsURL, encodedBody, headers);
 		yield return request;
+
+		if (!string.IsNullOrEmpty (request.error)) {
+			LogIt.Warn("AWS: WWW error... " + request.error);
+			callback(false, null);
+			request.Dispose ();
+			yield break;
+		}
 
 		Hashtable response = MiniJSON.jsonDecode (request.text) as Hashtable;
 
@@ -305,7 +312,11 @@ public class LannodexDynamoDB : MonoBehaviour {
 
 		LogIt.Log (request.text);
 
+		bool success = string.IsNullOrEmpty (request.error);
 		request.Dispose ();
+		if (callback != null) {
+			callback (success);
+		}
 	}
 
 
