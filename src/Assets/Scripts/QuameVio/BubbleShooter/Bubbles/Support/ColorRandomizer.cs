@@ -153,7 +153,11 @@ namespace QuameVio.BubbleShooter
 				}
 			}
 
-			return randomBubble.Value;
+			if (randomBubble == null) {
+				randomBubble = GetLastWeightedColor(colors);
+			}
+
+			return randomBubble.GetValueOrDefault();
 		}
 
 		public BubbleColorMask GetRandomComplementOnce()
@@ -203,7 +207,11 @@ namespace QuameVio.BubbleShooter
 				}
 			}
 
-			return randomBubbleComplement.Value;
+			if (randomBubbleComplement == null) {
+				randomBubbleComplement = GetLastWeightedColor(colors);
+			}
+
+			return randomBubbleComplement.GetValueOrDefault();
 		}
 
 		public BubbleColorMask GetRandomComplementEach()
@@ -253,6 +261,17 @@ namespace QuameVio.BubbleShooter
 			}
 
 			return result;
+		}
+
+		/// <summary>The last color with a weight, for a random value at the very end of the range; null when no color has one.</summary>
+		private static BubbleColorMask? GetLastWeightedColor(List<ColorWeight> colors)
+		{
+			for (int i = colors.Count - 1; i >= 0; i--) {
+				if (colors[i].weight > 0) {
+					return colors[i].color;
+				}
+			}
+			return null;
 		}
 
 		public void ResetActiveRandomBubble()
