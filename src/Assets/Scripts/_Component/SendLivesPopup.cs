@@ -74,7 +74,6 @@ namespace QuameVio.Lannodex {
             if (m_sendHeartsToFriendsList.Count > 0) {
                 AudioManager.instance.PlaySoundEffect(m_sendSfx);
                 FbService.instance.SendHeartsToListOfFriends(m_sendHeartsToFriendsList, HandleHeartsSendToFriends);
-                TransactionalManager.instance.SendHeartsSentNotifications(m_sendHeartsToFriendsList);
             }
         }
 
@@ -112,6 +111,9 @@ namespace QuameVio.Lannodex {
         }
 
         private void HandleHeartsSendToFriends(IAppRequestResult result) {
+            if (!result.Cancelled && string.IsNullOrEmpty(result.Error)) {
+                TransactionalManager.instance.SendHeartsSentNotifications(m_sendHeartsToFriendsList);
+            }
             DispatchCloseEvent();
         }
     }
