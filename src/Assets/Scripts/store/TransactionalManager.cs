@@ -106,13 +106,26 @@ public class TransactionalManager : MonoBehaviour
         if (FbService.instance.DidGetFriendsRun)
         {
             isFetchingFriends = true;
+            string fetchMessage = message;
+            List<string> fetchFbIds = friendFbIds;
+            string fetchLocKey = mivilinLocKey;
+
+            void OnFetchedPlayerLoaded(bool b, bool b1, bool arg3, LannodexPlayerData friendData)
+            {
+                message = fetchMessage;
+                friendFbIds = fetchFbIds;
+                mivilinLocKey = fetchLocKey;
+                isFetchingFriends = true;
+                HandlePlayerLoadedById(b, b1, arg3, friendData);
+                isFetchingFriends = false;
+            }
 
             foreach (KeyValuePair<string, string> kvp in FbService.instance.Friends)
             {
-                dynamoDB.LoadPlayerById(HandlePlayerLoadedById, kvp.Key, true);
+                dynamoDB.LoadPlayerById(OnFetchedPlayerLoaded, kvp.Key, true);
             }
 
-            dynamoDB.LoadPlayerById(HandlePlayerLoadedById, FbService.instance.UserID, true);
+            dynamoDB.LoadPlayerById(OnFetchedPlayerLoaded, FbService.instance.UserID, true);
         }
     }
 
