@@ -302,7 +302,10 @@ namespace Lannodex.Tests
 		{
 			using (var game = Returning())
 			{
-				string[] screens = Screens(game.Run("WorldMap", "wait 1;click Level2;click Level1;wait 1;screen;click playButton;wait 0.5;screen"));
+				string output = game.Run("WorldMap", "wait 1;click Level2;click Level1;wait 1;screen;click playButton;wait 0.5;screen");
+				// Play starts the gameplay scene once, through the map zoom.
+				Assert.DoesNotContain("You cannot load multiple levels simultaneously", output);
+				string[] screens = Screens(output);
 				Assert.Contains("popup LevelInfoPopup", screens[0]);
 				Assert.Contains("text levelText: 1", screens[0]);
 				Assert.Contains("scene LannodexGameplay", screens[1]);

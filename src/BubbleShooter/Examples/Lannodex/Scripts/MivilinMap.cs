@@ -124,7 +124,6 @@ namespace QuameVio.Lannodex
             // LevelDatabase levelIndex begins with 1, where MissionDatabase and these scripts lay out their arrays starting at 0.
 			ILevelData levelData = LevelDatabase.GetLevelData(levelIndex+1);
 			BaseGameInitializer.PlayLevelWithMapZoom(gameplaySceneName, levelData);
-            BaseGameInitializer.PlayLevel(gameplaySceneName, false);
         }
 
 		public void GoToVillage()
