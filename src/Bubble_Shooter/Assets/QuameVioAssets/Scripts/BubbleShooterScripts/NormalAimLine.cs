@@ -93,7 +93,12 @@ namespace QuameVio.BubbleShooter
 
                 if (m_points != null && m_points.Length == value.Length)
                 {
-                    if (Mathf.Abs(m_points[0].x - value[0].x) > float.Epsilon || Mathf.Abs(m_points[1].y - value[1].y) > float.Epsilon)
+                    bool changed = false;
+                    for (int i = 0; i < value.Length && !changed; i++)
+                    {
+                        changed = !m_points[i].Equals(value[i]);
+                    }
+                    if (changed)
                     {
                         m_points = value;
                         UpdateCaches();
@@ -256,7 +261,7 @@ namespace QuameVio.BubbleShooter
                 {
                     float base_offset = lastCircle.distanceFromOrigin;
                     int numOfCircles = ((int)((length - lastCircle.distanceFromOrigin) / distanceBetweenCircles)) + 1;
-                    for (int i = 0; i < numOfCircles; i++)
+                    for (int i = 1; i < numOfCircles; i++)
                     {
                         var newCircle = GetCircle();
                         newCircle.distanceFromOrigin = base_offset + distanceBetweenCircles * i;
