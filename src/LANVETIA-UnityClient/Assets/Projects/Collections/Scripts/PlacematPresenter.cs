@@ -225,6 +225,7 @@ namespace QuameVio.Lannodex
                 yield return null;
                 if(centeredHorizontally && centeredVertically)
                 {
+                    panning = false;
                     if(finishedCallback != null)
                     {
                         finishedCallback();
