@@ -52,6 +52,7 @@ namespace QuameVio.Lannodex
 
         private void OnDisable()
         {
+            m_currentlyCentering = false;
             if(m_hudManager != null)
                 m_hudManager.GoingToGameplayStarted -= HandleGoingToGameplayStarted;
         }
