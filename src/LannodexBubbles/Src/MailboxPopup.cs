@@ -102,6 +102,25 @@ namespace QuameVio.Lannodex
             }
 
             var numberOfDesiredMails = mails.Length;
+            // refill existing items with the current mails, keeping the friends' loaded pictures
+            var profilePics = new Dictionary<string, Sprite>();
+            foreach (var mailItem in m_mailItems)
+            {
+                profilePics[mailItem.friendUserId] = mailItem.profilePic;
+            }
+            for (int i = 0; i < m_mailItems.Count && i < numberOfDesiredMails; i++)
+            {
+                Fill(mails[i], m_mailItems[i]);
+                Sprite profilePic;
+                if (profilePics.TryGetValue(mails[i].friendUserId, out profilePic))
+                {
+                    m_mailItems[i].profilePic = profilePic;
+                }
+                if (!m_mailFromFriendIds.Contains(mails[i].friendUserId))
+                {
+                    m_mailFromFriendIds.Add(mails[i].friendUserId);
+                }
+            }
             //too many items, clean up the extras
             if (m_mailItems.Count > numberOfDesiredMails)
             {
@@ -118,7 +137,7 @@ namespace QuameVio.Lannodex
             else if (m_mailItems.Count < numberOfDesiredMails)
             {
                 var numberToCreate = numberOfDesiredMails - m_mailItems.Count;
-                for (int i = 0; i < numberToCreate; i++)
+                for (int i = numberOfDesiredMails - numberToCreate; i < numberOfDesiredMails; i++)
                 {
                     if (!m_mailFromFriendIds.Contains(mails[i].friendUserId))
                     {
