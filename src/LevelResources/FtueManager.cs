@@ -605,6 +605,7 @@ namespace QuameVio.Lannodex
             m_startFtue = null;
             m_freezeFtue = null;
             m_superFullFtue = null;
+            m_superActivatedFtue = null;
             m_lowBubblesFtue = null;
             m_lowBubbleAmount = 0;
             m_turnFtues = new Dictionary<int, Ftue>();
