@@ -326,6 +326,13 @@ namespace QuameVio.ServerService
                 yield break;
             }
 
+            while (m_fileInfoDictionary[fileNameWithExt].FileState == FileStateEnum.PROCESSING ||
+                   m_fileInfoDictionary[fileNameWithExt].FileState == FileStateEnum.DOWNLOADING ||
+                   m_fileInfoDictionary[fileNameWithExt].FileState == FileStateEnum.SAVING_LOCALLY)
+            {
+                yield return new WaitForSeconds(0.5f);
+            }
+
             if (m_fileInfoDictionary[fileNameWithExt].FileState == FileStateEnum.QUEUED)
             {
                 yield return new WaitForSeconds(0.5f);
@@ -460,6 +467,7 @@ namespace QuameVio.ServerService
                     }
 
                     m_fileInfoDictionary[fileNameWithExt].FileState = FileStateEnum.READY;
+                    MarkTimestampCached(fileNameWithExt);
 
                     Debug.Log("Finished downloading " + fileNameWithExt);
 
@@ -491,7 +499,7 @@ namespace QuameVio.ServerService
                         }
                         else
                         {
-                            m_fileInfoDictionary[fileNameWithExt].FileState = FileStateEnum.QUEUED;
+                            m_fileInfoDictionary[fileNameWithExt].FileState = FileStateEnum.NOT_QUEUED;
                         }
 
                         m_downloadQueue.Add(new QueuedDownloadInfo(fileNameWithExt, callback, forceRedownload));
@@ -511,6 +519,7 @@ namespace QuameVio.ServerService
             else
             {
                 m_fileInfoDictionary[fileNameWithExt].FileState = FileStateEnum.READY;
+                MarkTimestampCached(fileNameWithExt);
 
                 AddToDownloadDirectoryPref(fileNameWithExt);
 
@@ -535,13 +544,21 @@ namespace QuameVio.ServerService
             if (m_downloadQueue.Count == 0 && m_downloadHighQueue.Count == 0)
             {
                 cachedTimestampsStream = File.Open(cachedTimestampsPath, FileMode.Create);
-                SerializeTimestamps(newTimestamps, cachedTimestampsStream);
+                SerializeTimestamps(cachedTimestamps, cachedTimestampsStream);
                 cachedTimestampsStream.Dispose();
             }
 
             ProcessDownloadQueue();
         }
 
+
+        private static void MarkTimestampCached(string fileNameWithExt)
+        {
+            if (newTimestamps.ContainsKey(fileNameWithExt))
+            {
+                cachedTimestamps[fileNameWithExt] = newTimestamps[fileNameWithExt];
+            }
+        }
 
         private static void SerializeTimestamps(Dictionary<string, int> dictionary, Stream stream)
         {
