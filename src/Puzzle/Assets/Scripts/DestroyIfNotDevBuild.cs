@@ -4,6 +4,7 @@ public class DestroyIfNotDevBuild : MonoBehaviour
 {
 	void Awake ()
 	{
-        Destroy(gameObject);
+        if (!Debug.isDebugBuild)
+            Destroy(gameObject);
 	}
 }
