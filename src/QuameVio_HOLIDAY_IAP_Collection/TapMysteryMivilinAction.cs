@@ -140,6 +140,18 @@ namespace QuameVio.Lannodex
 
         private IEnumerator TweenAnimToPlacemat()
         {
+            if (m_mivilinAnim == null)
+            {
+                String unlockedNpcId = GetUnlockedMivilinId();
+                AddNpcToPlacemat(unlockedNpcId);
+                if (unlockedNpcId != "Smurfette")
+                {
+                    TransactionalManager.instance.SendUnlockedMivilinNotification("Character" + mivilinDatabase.GetFirstName(unlockedNpcId));
+                }
+                Finish();
+                yield break;
+            }
+
             float elapsedTime = 0f;
             float totalTime = 1.25f;
             Vector3 startPosition = m_mivilinAnim.transform.localPosition;
