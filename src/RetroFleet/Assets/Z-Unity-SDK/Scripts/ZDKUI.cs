@@ -210,6 +210,7 @@ public class ZDKUI : MonoBehaviour
         {
             zdk.CreateNewTicket("Mobile App Ticket", ticketInputField.text, (success) =>
             {
+                if (!success) { ticketInputField.enabled = true; ticketSendButton.enabled = true; return; }
                 ReactivateInputField();
             });
         }
@@ -217,6 +218,7 @@ public class ZDKUI : MonoBehaviour
         {
             zdk.UpdateTicket(currentTicketId, ticketInputField.text, (success) =>
             {
+                if (!success) { ticketInputField.enabled = true; ticketSendButton.enabled = true; return; }
                 ReactivateInputField();
             });
         }
