@@ -13,7 +13,7 @@ namespace QuameVio.Lannodex {
             get {
                 if (m_endlessLevelsCount == 0) {
 
-                    m_endlessLevelsCount = Directory.GetFiles(Application.dataPath + "/Lannodex/Resources/LevelData/EndlessPlaylist/", "*.txt", SearchOption.AllDirectories)
+                    m_endlessLevelsCount = Resources.LoadAll<TextAsset>("LevelData/EndlessPlaylist")
                         .Length;
                 }
                 return m_endlessLevelsCount;
@@ -77,7 +77,7 @@ namespace QuameVio.Lannodex {
                 LogIt.Error("LevelDatabase", "Unable to get MaxLevelsAllowedToPlay");
                 maxLevels = 100;
             }
-            for (int i = 1; i <= GameConstants.GetInt("MAX_LEVELS_ALLOWED_TO_PLAY"); i++) {
+            for (int i = 1; i <= maxLevels; i++) {
                 string fileName = "level_" + i + ".txt";
                 if (downloadManager.HasFileInfo(fileName)) {
                     UpdateLevelDataFromServer(downloadManager.GetFileInfo(fileName).LocalPath);
