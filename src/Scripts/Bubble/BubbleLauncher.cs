@@ -103,8 +103,6 @@ namespace QuameVio.BubbleShooter
         {
             shooting = true;
             yield return StartCoroutine(PreBubbleShootingSequence(bubble));
-            if (bubbleFireSfx)
-                AudioManager.instance.PlaySoundEffect(bubbleFireSfx);
             var bubbleTransform = bubble.gameObject.transform;
             IDontLandOnBoard dontLandOnBoard = bubble as IDontLandOnBoard;
 
