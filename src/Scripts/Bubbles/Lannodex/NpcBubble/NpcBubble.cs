@@ -146,7 +146,7 @@ namespace QuameVio.Lannodex {
                 }
             }
 
-            board.GetNeighborIndices(col, row, centerNeighbors);
+            board.GetNeighborIndices(center.col, center.row, centerNeighbors);
             for (int i = 0; i < centerNeighbors.Length; ++i) {
                 IBubble gridCell = board.GetCell (centerNeighbors [i], 0);
                 if (gridCell != null) {
