@@ -253,6 +253,7 @@ namespace QuameVio.Lannodex {
             if(modifyLevelData.bossCounterAttacks == null) {
                 modifyLevelData.bossCounterAttacks = new CounterAttackSetting[6];
             }
+            System.Array.Clear(modifyLevelData.bossCounterAttacks, 0, modifyLevelData.bossCounterAttacks.Length);
             if(loadedLevelData.bossCounterAttacks != null) {
                 loadedLevelData.bossCounterAttacks.CopyTo(modifyLevelData.bossCounterAttacks, 0);
             }
