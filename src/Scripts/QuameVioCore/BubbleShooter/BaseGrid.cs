@@ -388,7 +388,7 @@ namespace QuameVio.BubbleShooter {
 				}
 
 				foreach(var cell in cellsToRemove) {
-					RemoveCells(cell.col, cell.row);
+					RemoveCell(cell.col, cell.row, layerNo);
 				}
 
 				var newColCount = colCount;
