@@ -52,6 +52,7 @@ namespace QuameVio.Lannodex {
         private Vector2 m_originalScaleObjImageOne;
         private Transform m_originalParentForObjImageOne;
         private bool m_isMivilinItemCollected;
+        private MissionBar m_mivilinBar;
         private GameObject m_mivilinAnimObject;
         private LannodexGameplayHud m_lannodexGameplayHUD;
 
@@ -324,11 +325,13 @@ namespace QuameVio.Lannodex {
         }
 
         IEnumerator FlyToMissionProgressMeter(ItemProgress itemProgress, int objectiveIndex, bool first, bool last) {
-            m_isMivilinItemCollected = false; // assume false at start
+            bool isMivilinItem = false; // assume false at start
 
             string stringId = itemProgress.stringId;
             if (m_mivilinDatabase.NpcExists(stringId)) {
+                isMivilinItem = true;
                 m_isMivilinItemCollected = true; // it is a mivilin so all progress items have been collected
+                m_mivilinBar = (objectiveIndex != 0) ? m_mainBarTwo : m_mainBarOne;
                 stringId = "mivilinBubble"; // Fake out the icon database to get a Mivilin face instead of a candy.
             }
 
@@ -368,7 +371,7 @@ namespace QuameVio.Lannodex {
             AudioManager.instance.PlaySoundEffect(m_collectSFX);
 			yield return null;
 
-            if(m_isMivilinItemCollected == true) {
+            if(isMivilinItem == true) {
                 yield return new WaitForSeconds(2.0f);
                 StartMivilinUnlockAnimation();
             } else {
@@ -377,13 +380,13 @@ namespace QuameVio.Lannodex {
         }
 
         private void StartMivilinUnlockAnimation() {
-            m_originalParentForObjImageOne = m_mainBarOne.iconTransform.parent;
-            m_originalPosObjImageOne = m_mainBarOne.iconTransform.anchoredPosition;
-            m_originalScaleObjImageOne = m_mainBarOne.iconTransform.localScale;
+            m_originalParentForObjImageOne = m_mivilinBar.iconTransform.parent;
+            m_originalPosObjImageOne = m_mivilinBar.iconTransform.anchoredPosition;
+            m_originalScaleObjImageOne = m_mivilinBar.iconTransform.localScale;
 
-            m_mainBarOne.iconTransform.SetParent(transform);
-            m_mainBarOne.iconTransform.DOAnchorPosX(0f, 1f, false);
-            m_mainBarOne.iconTransform.DOScale(5.5f, 1.5f).OnComplete(HandleMivilinUnlockAnimationEnd);
+            m_mivilinBar.iconTransform.SetParent(transform);
+            m_mivilinBar.iconTransform.DOAnchorPosX(0f, 1f, false);
+            m_mivilinBar.iconTransform.DOScale(5.5f, 1.5f).OnComplete(HandleMivilinUnlockAnimationEnd);
             m_missionBarsGridObject.SetActive(false);
         }
 
@@ -400,9 +403,9 @@ namespace QuameVio.Lannodex {
             if (m_isMivilinItemCollected == true) {
                 m_isMivilinItemCollected = false;
                 m_missionBarsGridObject.SetActive(true);
-                m_mainBarOne.iconTransform.SetParent(m_originalParentForObjImageOne);
-                m_mainBarOne.iconTransform.anchoredPosition = m_originalPosObjImageOne;
-                m_mainBarOne.iconTransform.localScale = m_originalScaleObjImageOne;
+                m_mivilinBar.iconTransform.SetParent(m_originalParentForObjImageOne);
+                m_mivilinBar.iconTransform.anchoredPosition = m_originalPosObjImageOne;
+                m_mivilinBar.iconTransform.localScale = m_originalScaleObjImageOne;
             }
         }
 
