@@ -57,6 +57,7 @@ namespace QuameVio.Lannodex
 			}
 
 			m_playingAnimClipName = m_loseClipName;
+			animationState.Complete -= HandleAnimEnd;
 			animationState.Complete += HandleAnimEnd;
 			m_animFinishedCallback = finishedCallback;
 			animationState.SetAnimation(0, m_loseClipName, false);
@@ -180,6 +181,7 @@ namespace QuameVio.Lannodex
 
 			if (HasClip(animClipName))
 			{
+				animationState.Complete -= HandleAnimEnd;
 				animationState.Complete += HandleAnimEnd;
 				animationState.ClearTrack(0);
 				animationState.SetAnimation(0, m_playingAnimClipName, false);
