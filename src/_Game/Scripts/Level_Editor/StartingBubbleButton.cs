@@ -45,7 +45,7 @@ namespace QuameVio.BubbleShooter.LevelEditor
 
 
                     int index = 0;
-                    foreach (BubbleColorMask mask in BubbleColorMaskExtensions.GetValues())
+                    foreach (BubbleColorMask mask in colors)
                     {
                         if (mask == m_activeColorMask)
                         {
