@@ -58,6 +58,7 @@ namespace QuameVio.Lannodex
 
             if (m_immediateNeighbors == null) Debug.LogError("Did OnSpawn not run?");
             board.GetNeighborIndices(col, row, m_immediateNeighbors);
+            m_neighbors.Clear();
             m_neighbors.UnionWith(m_immediateNeighbors);
             for (int i = 0; i < m_immediateNeighbors.Length; i++)
             {
