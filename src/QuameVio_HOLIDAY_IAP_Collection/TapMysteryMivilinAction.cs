@@ -64,7 +64,7 @@ namespace QuameVio.Lannodex
 
         public override void OnExit()
         {
-            // COWS-2233 Securing that we clean the missionNpcNotYetAwarded data after forcing a new npc to be unlocked
+            // Securing that we clean the missionNpcNotYetAwarded data after forcing a new npc to be unlocked
             // to avoid edge cases in the future
             // This should not really happen. Just being careful while testing.
             if (m_forceToUnlockMivilin)
@@ -97,7 +97,7 @@ namespace QuameVio.Lannodex
             }
             else
             {
-                //COWS - 2249 We are using a new separate missionNpcNotYetAwarded since it applies to all missions to simplify edge cases
+                //We are using a new separate missionNpcNotYetAwarded since it applies to all missions to simplify edge cases
                 if (!String.IsNullOrEmpty(saveService.playerData.missionNpcNotYetAwarded))
                 {
                     return saveService.playerData.missionNpcNotYetAwarded;
