@@ -117,7 +117,7 @@ namespace QuameVio.Lannodex {
             float minDropDuration = 0.5f;
             float maxDropDuration = 1f;
 
-            gameObject.layer = 10;
+            gameObject.layer = (int)LayerName.BubbleInPlay;
 
             Rigidbody2D rigidbody2d = gameObject.AddComponent<Rigidbody2D>();
             rigidbody2d.isKinematic = false;

@@ -182,7 +182,7 @@ namespace QuameVio.Lannodex {
 
         protected override IEnumerator DropSequenceRoutine() {
             Debug.LogWarning("ItemBubbles need to fly to the item objective hud. SMUR-1142.");
-            gameObject.layer = 10;
+            gameObject.layer = (int)LayerName.BubbleInPlay;
 
             // simulate gravity
             float yAcceleration = 0f;

@@ -313,7 +313,7 @@ namespace QuameVio.BubbleShooter
 		/// <summary>Falls with a push and a spin, then pops out of sight.</summary>
 		protected virtual IEnumerator DropSequenceRoutine()
 		{
-			gameObject.layer = 10;
+			gameObject.layer = (int)LayerName.BubbleInPlay;
 
 			Rigidbody2D rigidbody2d = gameObject.AddComponent<Rigidbody2D>();
 			rigidbody2d.isKinematic = false;

@@ -89,7 +89,7 @@ namespace QuameVio.BubbleShooter
 
                 if (newBubble != null)
                 {
-                    newBubble.gameObject.layer = 10;
+                    newBubble.gameObject.layer = (int)LayerName.BubbleInPlay;
                     newBubble.gameObject.transform.position = bubbleQueue.bubbleFireworkSpawnPoint.position;
                     newBubble.gameObject.transform.localScale = Vector3.one;
                     Rigidbody2D rigidbody2d = newBubble.gameObject.AddComponent<Rigidbody2D>();
