@@ -65,7 +65,7 @@ namespace QuameVio.Lannodex
 		}
 
 		private int playersLoaded;
-		private void HandlePlayerLoadedById(bool b, bool b1, bool arg3, LannodexPlayerData playerData)
+		private void HandlePlayerLoadedById(bool success, bool notFound, bool isCorrupt, LannodexPlayerData playerData)
 		{
 			playersLoaded++;
 

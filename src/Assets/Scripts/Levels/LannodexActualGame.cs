@@ -526,7 +526,7 @@ namespace QuameVio.Lannodex
 			OpenNoHeartsPopup();
 		}
 
-		private void HandleCoinStoreNoHeartsPurchaseFailed(string arg1, PurchaseFailureReason arg2){
+		private void HandleCoinStoreNoHeartsPurchaseFailed(string iapId, PurchaseFailureReason failureReason){
 			OpenPurchaseNoHeartsFailedPopup();
 		}
 
@@ -688,7 +688,7 @@ namespace QuameVio.Lannodex
 			popupService.ClosePopup( popup );
 		}
 
-		private void HandleCoinStorePurchaseFailed(string arg1, PurchaseFailureReason arg2){
+		private void HandleCoinStorePurchaseFailed(string iapId, PurchaseFailureReason failureReason){
 			CloseCoinStorePopup();
 			OpenPurchaseFailedPopup();
 		}

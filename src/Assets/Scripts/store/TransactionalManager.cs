@@ -110,13 +110,13 @@ public class TransactionalManager : MonoBehaviour
             List<string> fetchFbIds = friendFbIds;
             string fetchLocKey = mivilinLocKey;
 
-            void OnFetchedPlayerLoaded(bool b, bool b1, bool arg3, LannodexPlayerData friendData)
+            void OnFetchedPlayerLoaded(bool success, bool notFound, bool isCorrupt, LannodexPlayerData friendData)
             {
                 message = fetchMessage;
                 friendFbIds = fetchFbIds;
                 mivilinLocKey = fetchLocKey;
                 isFetchingFriends = true;
-                HandlePlayerLoadedById(b, b1, arg3, friendData);
+                HandlePlayerLoadedById(success, notFound, isCorrupt, friendData);
                 isFetchingFriends = false;
             }
 
@@ -136,7 +136,7 @@ public class TransactionalManager : MonoBehaviour
         return spaceIndex < 0 ? userName : userName.Substring(0, spaceIndex);
     }
 
-    private void HandlePlayerLoadedById(bool b, bool b1, bool arg3, LannodexPlayerData friendData)
+    private void HandlePlayerLoadedById(bool success, bool notFound, bool isCorrupt, LannodexPlayerData friendData)
     {
         if(friendData == null)
         {

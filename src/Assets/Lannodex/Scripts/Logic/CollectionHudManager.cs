@@ -379,7 +379,7 @@ namespace QuameVio.Lannodex
             OpenPurchaseSuccessPopup( iapKey );
 		}
 
-		private void HandleCoinStoreNoHeartsPurchaseFailed(string iapId, PurchaseFailureReason arg2)
+		private void HandleCoinStoreNoHeartsPurchaseFailed(string iapId, PurchaseFailureReason failureReason)
 		{
 			OpenPurchaseFailedPopup();
 		}
