@@ -77,16 +77,16 @@ namespace QuameVio.Lannodex
 						}
 						AudioManager.instance.PlaySoundEffect(m_heartsSfx);
 						m_heartService.AddHeart();
-						List<string> list = new List<string>();
-						list.Add(m_mailDatas[i].friendUserId);
-						FbService.instance.SendHeartsToListOfFriends(list, HandleHeartsSendToFriends);
+						List<string> friendIds = new List<string>();
+						friendIds.Add(m_mailDatas[i].friendUserId);
+						FbService.instance.SendHeartsToListOfFriends(friendIds, HandleHeartsSendToFriends);
 						Sony.Analytics.DDNA_Lives_Event(LifeEffector.RECEIVED);
 					}
 					else if (m_mailDatas[i].mailMessageType == FbService.MessageType.RequestLife)
 					{
-						List<string> list2 = new List<string>();
-						list2.Add(m_mailDatas[i].friendUserId);
-						FbService.instance.SendHeartsToListOfFriends(list2, HandleHeartsSendToFriends);
+						List<string> friendIds = new List<string>();
+						friendIds.Add(m_mailDatas[i].friendUserId);
+						FbService.instance.SendHeartsToListOfFriends(friendIds, HandleHeartsSendToFriends);
 					}
 					else
 					{
@@ -149,33 +149,33 @@ namespace QuameVio.Lannodex
 				return;
 			}
 			Debug.LogWarning("Got app request result " + result.RawResult);
-			List<object> list = result.ResultDictionary["data"] as List<object>;
+			List<object> requests = result.ResultDictionary["data"] as List<object>;
 			if (m_mailDatas == null)
 			{
 				m_mailDatas = new List<MailData>();
 			}
 			m_mailDatas.Clear();
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < requests.Count; i++)
 			{
-				Dictionary<string, object> dictionary = list[i] as Dictionary<string, object>;
-				Dictionary<string, object> dictionary2 = dictionary["from"] as Dictionary<string, object>;
-				if (!FbService.instance.CanSendLifeToFriend(dictionary2["id"] as string))
+				Dictionary<string, object> request = requests[i] as Dictionary<string, object>;
+				Dictionary<string, object> sender = request["from"] as Dictionary<string, object>;
+				if (!FbService.instance.CanSendLifeToFriend(sender["id"] as string))
 				{
 					continue;
 				}
 				MailData item = default(MailData);
-				item.friendName = dictionary2["name"] as string;
-				item.friendUserId = dictionary2["id"] as string;
-				item.mailId = dictionary["id"] as string;
-				item.mailType = dictionary["message"] as string;
-				string value;
-				if (!Utilities.TryGetValue(dictionary, "data", out value))
+				item.friendName = sender["name"] as string;
+				item.friendUserId = sender["id"] as string;
+				item.mailId = request["id"] as string;
+				item.mailType = request["message"] as string;
+				string messageData;
+				if (!Utilities.TryGetValue(request, "data", out messageData))
 				{
 					continue;
 				}
 				try
 				{
-					item.mailMessageType = (FbService.MessageType)Enum.Parse(typeof(FbService.MessageType), value);
+					item.mailMessageType = (FbService.MessageType)Enum.Parse(typeof(FbService.MessageType), messageData);
 				}
 				catch
 				{
@@ -190,12 +190,12 @@ namespace QuameVio.Lannodex
 					FbService.instance.DeleteMessageId(item.mailId, null);
 					continue;
 				}
-				FbService.instance.GetProfilePicture(dictionary2["id"] as string, HandleGetProfilePictureCallback);
+				FbService.instance.GetProfilePicture(sender["id"] as string, HandleGetProfilePictureCallback);
 				Debug.LogWarning("Need to load Profile pics.");
 				m_mailDatas.Add(item);
 			}
 			Debug.Log("Got " + m_mailDatas.Count + " mailDatas.");
-			if ((bool)m_currentMailboxPopup)
+			if (m_currentMailboxPopup)
 			{
 				m_currentMailboxPopup.DisplayMail(m_mailDatas.ToArray());
 			}
@@ -203,7 +203,7 @@ namespace QuameVio.Lannodex
 
 		private void HandleGetProfilePictureCallback(string fbUserId, Texture2D fbProfilePic)
 		{
-			if ((bool)m_currentMailboxPopup)
+			if (m_currentMailboxPopup)
 			{
 				m_currentMailboxPopup.DisplayProfilePic(fbUserId, fbProfilePic);
 			}
