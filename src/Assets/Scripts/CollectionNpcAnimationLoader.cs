@@ -77,8 +77,8 @@ public class CollectionNpcAnimationLoader
 		{
 			if (!reportedTimeout)
 			{
-				float num = Time.realtimeSinceStartup - startTime;
-				if (num > 15f)
+				float elapsedTime = Time.realtimeSinceStartup - startTime;
+				if (elapsedTime > 15f)
 				{
 					LogIt.Error("CollectionNPcAnimationLoader", "timeout");
 					reportedTimeout = true;

@@ -120,7 +120,7 @@ namespace QuameVio.Lannodex
 					PinchToZoomActive = true;
 					if (this.Zooming != null)
 					{
-						this.Zooming(obj: true);
+						this.Zooming(true);
 					}
 				}
 				if (!m_distanceLastFrame.HasValue)
@@ -135,10 +135,10 @@ namespace QuameVio.Lannodex
 						LogIt.Error("PinchToZoom", "null newDistance");
 						return;
 					}
-					float num2 = distanceBetweenTouches.Value - m_distanceLastFrame.Value;
-					float num3 = num2 / ((Screen.width + Screen.height) / 2);
-					m_targetScale *= 1f + num3;
-					Debug.Log(Time.frameCount + " Multiplied localScale by " + (1f + num3) + ". It is now " + m_transformToScale.localScale);
+					float distanceChange = distanceBetweenTouches.Value - m_distanceLastFrame.Value;
+					float scaleChange = distanceChange / ((Screen.width + Screen.height) / 2);
+					m_targetScale *= 1f + scaleChange;
+					Debug.Log(Time.frameCount + " Multiplied localScale by " + (1f + scaleChange) + ". It is now " + m_transformToScale.localScale);
 					m_distanceLastFrame = distanceBetweenTouches;
 				}
 			}
@@ -150,7 +150,7 @@ namespace QuameVio.Lannodex
 					PinchToZoomActive = false;
 					if (this.Zooming != null)
 					{
-						this.Zooming(obj: false);
+						this.Zooming(false);
 					}
 				}
 			}
@@ -166,10 +166,10 @@ namespace QuameVio.Lannodex
 			{
 				m_targetScale = Mathf.Clamp(m_targetScale, m_minScale, m_maxScale);
 			}
-			float num4 = Mathf.Lerp(m_transformToScale.localScale.x, m_targetScale, m_scaleSpeedFactor * Time.deltaTime);
-			if (num4 * Vector3.one != m_transformToScale.localScale)
+			float newScale = Mathf.Lerp(m_transformToScale.localScale.x, m_targetScale, m_scaleSpeedFactor * Time.deltaTime);
+			if (newScale * Vector3.one != m_transformToScale.localScale)
 			{
-				m_transformToScale.localScale = num4 * Vector3.one;
+				m_transformToScale.localScale = newScale * Vector3.one;
 				m_scrollRectToDisable.velocity = new Vector2(1E-05f, 1E-06f);
 				Canvas.ForceUpdateCanvases();
 				m_scrollRectToDisable.horizontalNormalizedPosition = Mathf.Clamp(m_scrollRectToDisable.horizontalNormalizedPosition, 0f, 1f);

@@ -165,8 +165,7 @@ namespace QuameVio.Lannodex
 					Debug.Log("Updated bonus mission progress to "+saveService.playerData.bonusMissionProgress+". We made "+bubbleShooter.bonusMissionProgressMadeThisLevel+" progress this level.");
 					BonusMissionData? info = m_bonusMissionDatabase.GetMissionInfo( saveService.playerData.activeBonusMissionId );
 					BonusMissionData m = (BonusMissionData)info;
-					int num = m.quantityRequired;
-					Sony.Analytics.DDNA_BonusMission_Event( saveService.playerData.activeBonusMissionId, BonusMissionEffector.PROGRESS, saveService.playerData.bonusMissionProgress, num );
+					Sony.Analytics.DDNA_BonusMission_Event( saveService.playerData.activeBonusMissionId, BonusMissionEffector.PROGRESS, saveService.playerData.bonusMissionProgress, m.quantityRequired );
 				}
 			}
 			Sony.SonyGames.FireInAppMessageTrigger("iam.game.levelWin", new Dictionary<string, string>() { {"levelNumber", (levelIndex + 1).ToString()} } );

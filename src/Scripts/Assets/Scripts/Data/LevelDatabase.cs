@@ -107,15 +107,15 @@ namespace QuameVio.Lannodex {
                 return;
             }
             string levelNumberString = fileName.Replace("level_", string.Empty);
-            int num = 0;
-            if (int.TryParse(levelNumberString, out num)) {
+            int levelNumber = 0;
+            if (int.TryParse(levelNumberString, out levelNumber)) {
                 LannodexLevelData newLevel = null;
-                if (TryGetFromDisk(num, out newLevel)) {
+                if (TryGetFromDisk(levelNumber, out newLevel)) {
                     if (newLevel == null) {
                         LogIt.Error("LevelDatabase", "got null newLevel");
                         return;
                     }
-                    m_loadedLevels[num] = newLevel;
+                    m_loadedLevels[levelNumber] = newLevel;
                 }
             }
         }

@@ -63,9 +63,9 @@ namespace QuameVio.Lannodex
                 Vector2 diff = pos - m_lastPos;
                 Vector2 dir = diff.normalized;
                 float dist = diff.magnitude;
-                int num = Physics2D.CircleCastNonAlloc(m_lastPos, board.cellRadius, dir,
+                int hitCount = Physics2D.CircleCastNonAlloc(m_lastPos, board.cellRadius, dir,
                     m_results, dist, 256);
-                for (int i = 0; i < num && i < m_results.Length; i++)
+                for (int i = 0; i < hitCount && i < m_results.Length; i++)
                 {
                     TryPopBubble(m_results[i].collider.gameObject);
                 }
