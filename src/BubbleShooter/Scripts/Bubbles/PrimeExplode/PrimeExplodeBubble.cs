@@ -230,7 +230,7 @@ namespace QuameVio.Lannodex {
 
             object boolObject = null;
             if (saveData.TryGetValue(saveDataPrimedKey, out boolObject)) {
-                primed = System.Convert.ToBoolean((bool)boolObject);
+                primed = (bool)boolObject;
             }
         }
 

@@ -162,17 +162,17 @@ namespace QuameVio.BubbleShooter
 
         protected virtual void UnBind()
         {
-            if ((bool)board)
+            if (board)
             {
                 board.BubbleAddedEvent -= OnBubbleAddedOnBoard;
                 board.BubbleRemovedEvent -= OnBubbleRemovedOnBoard;
             }
-            if ((bool)bubbleLauncher)
+            if (bubbleLauncher)
             {
                 bubbleLauncher.BubbleThrownEvent -= OnBubbleThrown;
                 bubbleLauncher.BubbleLandedEvent -= OnBubbleLandedOnBoard;
             }
-            if ((bool)bubbleQueue)
+            if (bubbleQueue)
             { 
                 bubbleQueue.BubbleAddedEvent -= OnBubbleAddedOnQueue;
                 bubbleQueue.BubbleSwapEvent -= OnBubbleSwapped;

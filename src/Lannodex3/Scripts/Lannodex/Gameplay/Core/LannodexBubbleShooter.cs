@@ -226,7 +226,7 @@ namespace QuameVio.Lannodex
             super.IncrementSuperIfNeeded(bubble, bubbleLauncher);
             CheckForBonusMissionProgress(bubble);
 
-            if ((object)bubble != bubbleLauncher.lastBubbleShot)
+            if (bubble != bubbleLauncher.lastBubbleShot)
             {
                 nonThrownBubblesPoppedThisTurn++;
             }
@@ -240,7 +240,7 @@ namespace QuameVio.Lannodex
             super.IncrementSuperIfNeeded(bubble, bubbleLauncher);
             CheckForBonusMissionProgress(bubble);
 
-            if ((object)bubble != bubbleLauncher.lastBubbleShot)
+            if (bubble != bubbleLauncher.lastBubbleShot)
             {
                 nonThrownBubblesPoppedThisTurn++;
             }
