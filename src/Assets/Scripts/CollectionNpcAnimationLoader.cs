@@ -75,14 +75,11 @@ public class CollectionNpcAnimationLoader
 		}
 		while (animDatabase == null && !reportedTimeout)
 		{
-			if (!reportedTimeout)
+			float elapsedTime = Time.realtimeSinceStartup - startTime;
+			if (elapsedTime > 15f)
 			{
-				float elapsedTime = Time.realtimeSinceStartup - startTime;
-				if (elapsedTime > 15f)
-				{
-					LogIt.Error("CollectionNPcAnimationLoader", "timeout");
-					reportedTimeout = true;
-				}
+				LogIt.Error("CollectionNPcAnimationLoader", "timeout");
+				reportedTimeout = true;
 			}
 			yield return null;
 		}
