@@ -142,12 +142,7 @@ namespace QuameVio.Lannodex
         {
             if (m_mivilinAnim == null)
             {
-                String unlockedNpcId = GetUnlockedMivilinId();
-                AddNpcToPlacemat(unlockedNpcId);
-                if (unlockedNpcId != "Smurfette")
-                {
-                    TransactionalManager.instance.SendUnlockedMivilinNotification("Character" + mivilinDatabase.GetFirstName(unlockedNpcId));
-                }
+                AwardUnlockedMivilin();
                 Finish();
                 yield break;
             }
@@ -197,6 +192,14 @@ namespace QuameVio.Lannodex
 
             m_mivilinAnim = null;
 
+            AwardUnlockedMivilin();
+
+            yield return new WaitForSeconds(0.5f);
+            Finish();
+        }
+
+        private void AwardUnlockedMivilin()
+        {
             String gottenNpcId = GetUnlockedMivilinId();
             AddNpcToPlacemat(gottenNpcId);
 
@@ -205,9 +208,6 @@ namespace QuameVio.Lannodex
                 string analyticsName = "Character" + mivilinDatabase.GetFirstName(gottenNpcId);
                 TransactionalManager.instance.SendUnlockedMivilinNotification(analyticsName);
             }
-
-            yield return new WaitForSeconds(0.5f);
-            Finish();
         }
 
         private void AddNpcToPlacemat(string npcId)
