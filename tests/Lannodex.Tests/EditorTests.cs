@@ -80,6 +80,10 @@ namespace Lannodex.Tests
 				var attack = level["bossCounterAttacks"][0];
 				Assert.Equal((true, 75, 2), ((bool)attack["enabled"], (int)attack["healthPercent"], (int)attack["numberOfAttacks"]));
 				Assert.False((bool)level["bossCounterAttacks"][1]["enabled"]);
+				// Loaded in a new editor with its boss panel open (the toggle off) and saved again: the counter-attack keeps its values.
+				Run(game, "click BossTab;" + Type("FileName", "3001") + ";click LoadButton;" + Type("FileName", "3003") + ";click SaveButton");
+				attack = Saved("3003")["bossCounterAttacks"][0];
+				Assert.Equal((true, 75, 2), ((bool)attack["enabled"], (int)attack["healthPercent"], (int)attack["numberOfAttacks"]));
 			}
 		}
 

@@ -92,7 +92,6 @@ public class CounterAttackPlaceable : MonoBehaviour {
     #endregion
 
     internal void Display(CounterAttackSetting counterAttackSetting) {
-        m_enabledToggle.isOn = counterAttackSetting.enabled;
         m_blueWeightInputField.text = counterAttackSetting.blueWeight.ToString();
         m_chompyWeightInputField.text = counterAttackSetting.chompyWeight.ToString();
         m_coverPercentInputField.text = counterAttackSetting.coverPercent.ToString();
@@ -105,5 +104,7 @@ public class CounterAttackPlaceable : MonoBehaviour {
         m_tealWeightInputField.text = counterAttackSetting.tealWeight.ToString();
         m_yellowWeightInputField.text = counterAttackSetting.yellowWeight.ToString();
         m_numberOfAttacksInputField.text = counterAttackSetting.numberOfAttacks.ToString();
+        // Last: a change of the toggle announces the setting, which by now holds the loaded values.
+        m_enabledToggle.isOn = counterAttackSetting.enabled;
     }
 }
