@@ -87,8 +87,8 @@ namespace QuameVio.Lannodex {
 
         public void StartAnimationForMissionPopup(Transform scaleFrom) {
             DispatchIntroStartEvent();
-            m_scaleTransform.DOScale(new Vector3(1.1f, 1.1f, 1.1f), 0.1f).SetLoops(2, LoopType.Yoyo);
             m_scaleTransform = scaleFrom;
+            m_scaleTransform.DOScale(new Vector3(1.1f, 1.1f, 1.1f), 0.1f).SetLoops(2, LoopType.Yoyo);
             transform.position = m_scaleTransform.position;
             transform.DOScale(new Vector3(1.05f, 1.05f, 1.05f), 0.3f).SetEase(Ease.Linear).OnComplete(TweenIntroEnd);
             GetComponent<RectTransform>().DOMove(Vector3.zero, 0.3f).SetEase(Ease.OutQuart);
